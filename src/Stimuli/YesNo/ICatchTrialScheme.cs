@@ -1,0 +1,18 @@
+namespace Stimuli.YesNo
+{
+    using UnityEngine;
+    using BGC.Audio;
+    using BGC.IO;
+
+    [PropertyGroupTitle("Catch Trials", "")]
+    public interface ICatchTrialScheme : IPropertyGroup
+    {
+        string ErrorText { get; }
+        double ErrorTextDuration { get; }
+        /// <summary>
+        /// Gives the position of the next catch trial, where ErrorText is shown for
+        /// ErrorTextDuration.
+        /// </summary>
+        int GetNextCatchTrial();
+    }
+}
