@@ -3,17 +3,14 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
-using RALNOFEN.Utility;
-using RALNOFEN.Scripting;
-using RALNOFEN.UI;
-using RALNOFEN.Users;
-using RALNOFEN.UI.Dialogs;
-using RALNOFEN.UI.Panels;
-using RALNOFEN.Localization;
-using RALNOFEN.Web;
-using RALNOFEN.Audio;
-using RALNOFEN.MonoUtility;
-using UI.Dialogs;
+using BGC.Utility;
+using BGC.Scripting;
+using BGC.UI;
+using BGC.Users;
+using BGC.UI.Dialogs;
+using BGC.UI.Panels;
+using BGC.Web;
+using BGC.Audio;
 using Cognitive.MatrixReasoning;
 using Cognitive.DogsAndMonkeys;
 using Stimuli;
@@ -28,7 +25,7 @@ public class MenuManager : MonoBehaviour
     
     [Header("Engine References")]
     [SerializeField] private ModePanelManager   panelManager;
-    [SerializeField] private TitleScreenUI      titleScreenManager;
+    [SerializeField] private RALNOFENScienceUserIDMenu titleScreenManager;
     [SerializeField] private ManagePanelUI      managePanelUI;
     [SerializeField] private ViewReportsPanelUI viewReportsPanelUI;
     [SerializeField] private AssessmentSettingsUI assessmentSettingsUI;
@@ -98,7 +95,7 @@ public class MenuManager : MonoBehaviour
             // Cleared before the dialog so the prompt appears once; the version check runs only
             // after the user dismisses it.
             Calibration.RecalibrationNeeded = false;
-            ModalDialog.ShowSimpleModal(ModalDialog.Mode.Ok, "Recalibration",
+            ModalDialog.ShowSimpleModal(ModalDialog.Mode.OK, "Recalibration",
                 "The calibration procedures and data have changed. It is recommended you recalibrate.",
                  (response) => CheckVersion());
         }
@@ -127,7 +124,7 @@ public class MenuManager : MonoBehaviour
                 statusPanel.gameObject.SetActive(false);
                 // An unsupported version only shows a notice with no callback, so navigation is
                 // not blocked after it is dismissed.
-                ModalDialog.ShowSimpleModal(ModalDialog.Mode.Ok, "Please Update"
+                ModalDialog.ShowSimpleModal(ModalDialog.Mode.OK, "Please Update"
                         , "App version is no longer supported. Please update.", null);
             }
         });

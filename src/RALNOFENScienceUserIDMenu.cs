@@ -10,16 +10,15 @@ using Stimuli.DigitSequence;
 using Stimuli.PreBuiltNoise;
 using Stimuli.SpatialRelease;
 using Study;
-using RALNOFEN.IO;
-using RALNOFEN.UI;
-using RALNOFEN.MonoUtility;
-using RALNOFEN.Study;
-using RALNOFEN.Users;
-using RALNOFEN.UI.Panels;
+using BGC.IO;
+using BGC.UI;
+using BGC.Study;
+using BGC.Users;
+using BGC.UI.Panels;
 
 using UnityEngine;
 using UnityEngine.UI;
-using RALNOFEN.UI.Dialogs;
+using BGC.UI.Dialogs;
 
 public class RALNOFENScienceUserIDMenu : ModePanel
 {

@@ -6,7 +6,6 @@ using System.Threading;
 using BGC.Audio;
 using BGC.Audio.AnalyticStreams;
 using BGC.Audio.Filters;
-using BGC.Audio.FilterSpecifiers;
 using BGC.Audio.Visualization;
 using BGC.Mathematics;
 using BGC.Study;
@@ -14,7 +13,6 @@ using Stimuli;
 using Stimuli.DichoticSentences;
 using Stimuli.DigitSequence;
 using Stimuli.SpatialRelease;
-using Stimuli.TransformSpecifiers;
 using UnityEngine;
 using CustomRandom = BGC.Mathematics.CustomRandom;
 

@@ -1,6 +1,5 @@
 using BGC.Extensions;
 using BGC.Utility;
-using BGC.Random;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using BGC.Audio;
-using BGC.Random;
 using UnityEngine;
 
 namespace Stimuli

@@ -1,5 +1,4 @@
 using BGC.Utility;
-using BGC.Random;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

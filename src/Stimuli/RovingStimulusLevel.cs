@@ -1,4 +1,3 @@
-using BGC.Random;
 using UnityEngine;
 
 namespace Stimuli

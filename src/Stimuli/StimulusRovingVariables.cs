@@ -1,5 +1,4 @@
 using BGC.Audio;
-using BGC.UX;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

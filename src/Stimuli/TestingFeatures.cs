@@ -1,6 +1,5 @@
 using BGC.Audio;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Stimuli

@@ -1,14 +1,5 @@
 namespace Study
 {
-    using UnityEngine;
-    using TMPro;
-    using BGC.File;
-    using BGC.IO;
-    using BGC.IO.Callbacks;
-    using BGC.MePO;
-    using BGC.Scripting;
-    using BGC.UI.Selection;
-
     public enum SessionElementType
     {
         Battery,

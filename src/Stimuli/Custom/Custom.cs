@@ -8,7 +8,6 @@ using BGC.UI.Panels;
 using BGC.IO;
 
 using Stimuli.Exceptions;
-using Stimuli.Localization;
 
 namespace Stimuli.Custom
 {

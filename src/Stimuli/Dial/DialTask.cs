@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Stimuli.Algorithms;
-using RALNOFEN.Scripting;
+using BGC.Scripting;
 
 namespace Stimuli.Dial {
     [PropertyChoiceTitle("Dial")]

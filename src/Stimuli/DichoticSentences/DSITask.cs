@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using BGC.Localization;
 using BGC.UI.Panels;
-using BGC.UI.Panels.Supplementary;
 using BGC.Utility;
 
 using Stimuli.Algorithms;

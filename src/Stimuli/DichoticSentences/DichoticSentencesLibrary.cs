@@ -4,14 +4,13 @@ using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using UnityEngine;
-using RALNOFEN.Audio;
-using RALNOFEN.Audio.Filters;
-using RALNOFEN.Audio.Synthesis;
-using RALNOFEN.Audio.Windowing;
-using RALNOFEN.Extensions;
-using RALNOFEN.IO;
-using RALNOFEN.IO.Compression;
-using RALNOFEN.Mathematics.Units;
+using BGC.Audio;
+using BGC.Audio.Filters;
+using BGC.Audio.Synthesis;
+using BGC.Audio.Windowing;
+using BGC.Extensions;
+using BGC.IO;
+using BGC.IO.Compression;
 using Stimuli.Exceptions;
 namespace Stimuli.DichoticSentences
 {
@@ -110,7 +109,15 @@ namespace Stimuli.DichoticSentences
 
         private static IBGCStream GetPreparedData(int sentenceIndex)
         {
-            WaveEncoding.LoadRALNOFENStream(Path.Combine(moduleDir, string.Format("DSI_{0}.wav", sentenceIndex+1)),out IBGCStream stimulus);
+            string path = Path.Combine(moduleDir, string.Format("DSI_{0}.wav", sentenceIndex+1));
+            if (!File.Exists(path))
+            {
+                throw new StimulusCompositionException(
+                    $"Tried to load nonexistant Dichotic Sentence stimulus: {sentenceIndex}",
+                    "DichoticSentencesLibrary");
+            }
+
+            WaveEncoding.LoadBGCStream(path,out IBGCStream stimulus);
             return stimulus.StandardizeRMS(0.0078125)
                 .Window(Function.Sine, (int)(WINDOW_DURATION * stimulus.SamplingRate))
                 .Center(MONO_SILENT_SAMPLES, MONO_SILENT_SAMPLES);

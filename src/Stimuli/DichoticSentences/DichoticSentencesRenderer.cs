@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RALNOFEN.Audio;
-using RALNOFEN.Audio.Filters;
-using RALNOFEN.Audio.Synthesis;
-using RALNOFEN.DataStructures.Generic;
-using RALNOFEN.Extensions;
+using BGC.Audio;
+using BGC.Audio.Filters;
+using BGC.Audio.Synthesis;
+using BGC.DataStructures.Generic;
+using BGC.Extensions;
 namespace Stimuli.DichoticSentences
 {
     public class DichoticSentencesRenderer : SoundBase

@@ -1,4 +1,4 @@
-using RALNOFEN.Audio;
+using BGC.Audio;
 using Stimuli.Transforms;
 namespace Stimuli.DichoticSentences
 {

@@ -4,13 +4,13 @@ using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using UnityEngine;
-using RALNOFEN.Audio;
-using RALNOFEN.Audio.Filters;
-using RALNOFEN.Audio.Synthesis;
-using RALNOFEN.Audio.Windowing;
-using RALNOFEN.Extensions;
-using RALNOFEN.IO;
-using RALNOFEN.IO.Compression;
+using BGC.Audio;
+using BGC.Audio.Filters;
+using BGC.Audio.Synthesis;
+using BGC.Audio.Windowing;
+using BGC.Extensions;
+using BGC.IO;
+using BGC.IO.Compression;
 using Stimuli.Exceptions;
 namespace Stimuli.DigitSequence
 {
@@ -116,7 +116,7 @@ namespace Stimuli.DigitSequence
                     "DichoticSequenceLibrary");
             }
 
-            WaveEncoding.LoadRALNOFENStream(path,out IBGCStream stimulus);
+            WaveEncoding.LoadBGCStream(path,out IBGCStream stimulus);
             return stimulus.StandardizeRMS(0.0078125)
                 .Window(Function.Hamming, (int)(WINDOW_DURATION * stimulus.SamplingRate))
                 .Center(MONO_SILENT_SAMPLES, MONO_SILENT_SAMPLES);

@@ -1,5 +1,4 @@
-using RALNOFEN.Audio.Analysis;
-using RALNOFEN.Extensions;
+using BGC.Extensions;
 using Stimuli.Algorithms;
 using Stimuli.Algorithms.AdaptiveScan;
 using Stimuli.Algorithms.ConstantStimulus;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using RALNOFEN.Audio;
+using BGC.Audio;
 namespace Stimuli.FM
 {
     [PropertyChoiceTitle("Fixed Lateralization", "")]
@@ -18,8 +18,8 @@ namespace Stimuli.FM
         {
             return new List<ValueNamePair>
             {
-                new ValueNamePair((int)RALNOFEN.Audio.AudioChannel.Left, RALNOFEN.Audio.AudioChannel.Left.ToPresentationName()),
-                new ValueNamePair((int)RALNOFEN.Audio.AudioChannel.Right, RALNOFEN.Audio.AudioChannel.Right.ToPresentationName()),
+                new ValueNamePair((int)BGC.Audio.AudioChannel.Left, BGC.Audio.AudioChannel.Left.ToPresentationName()),
+                new ValueNamePair((int)BGC.Audio.AudioChannel.Right, BGC.Audio.AudioChannel.Right.ToPresentationName()),
             };
         }
         public static List<ValueNamePair> GetModulationContraLatChoices()
@@ -39,8 +39,8 @@ namespace Stimuli.FM
             int otherIndex = 1 - targetIndex;
             behaviors[targetIndex] = FMBehavior.Modulated;
             behaviors[otherIndex] = OtherEar == FMOtherEar.Silence
-                ? FMBehavior.NoSound
-                : FMBehavior.Unmodulated;
+                ? FMBehavior.Silence
+                : FMBehavior.Reference;
             return behaviors;
         }
     }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using UnityEngine;
-using RALNOFEN.Audio;
+using BGC.Audio;
 namespace Stimuli.FM
 {
     [PropertyChoiceTitle("Randomized Lateralization", "")]
@@ -53,7 +53,7 @@ namespace Stimuli.FM
         }
 
         private readonly ThreadLocal<AudioChannel> _threadLocalAudioChannel =
-            new ThreadLocal<AudioChannel>(() => RALNOFEN.Audio.AudioChannel.Both);
+            new ThreadLocal<AudioChannel>(() => BGC.Audio.AudioChannel.Both);
 
         private AudioChannel GetRandomValue()
         {
@@ -98,8 +98,8 @@ namespace Stimuli.FM
             int otherIndex = 1 - targetIndex;
             behaviors[targetIndex] = FMBehavior.Modulated;
             behaviors[otherIndex] = OtherEar == FMOtherEar.Silence
-                ? FMBehavior.NoSound
-                : FMBehavior.Unmodulated;
+                ? FMBehavior.Silence
+                : FMBehavior.Reference;
             return behaviors;
         }
     }

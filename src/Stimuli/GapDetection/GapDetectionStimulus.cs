@@ -1,6 +1,5 @@
 using BGC.Audio;
 using BGC.Audio.Envelopes;
-using BGC.Datatypes;
 using BGC.Mathematics;
 using BGC.Utility;
 using UnityEngine;

@@ -1,5 +1,4 @@
-using RALNOFEN.Utility;
-using RALNOFEN.Reporting;
+using BGC.Utility;
 using UnityEngine;
 
 namespace Stimuli.Glide {

@@ -1,6 +1,5 @@
 using UnityEngine;
-using RALNOFEN.Utility;
-using RALNOFEN.Reporting;
+using BGC.Utility;
 
 namespace Stimuli.Glide {
     /// <summary>

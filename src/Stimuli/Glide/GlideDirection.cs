@@ -1,5 +1,4 @@
 using UnityEngine;
-using RALNOFEN.Reporting;
 
 namespace Stimuli.Glide {
     [EnumDropdownDisplay("Value", "Direction", 0, "GetGlideChoices")]
@@ -9,6 +8,12 @@ namespace Stimuli.Glide {
             typeof(Stimuli.SplitStandardBehavior<GlideDirection>)
             )]
         public IStandardBehavior<GlideDirection> StandardBehavior { get; set; }
+
+        public static System.Collections.Generic.List<ValueNamePair> GetGlideChoices() =>
+            new System.Collections.Generic.List<ValueNamePair> {
+                new ValueNamePair((int)GlideDirection.Up, GlideDirection.Up.ToDisplayName()),
+                new ValueNamePair((int)GlideDirection.Down, GlideDirection.Down.ToDisplayName())
+            };
         
         GlideDirection IGlideDirection.GetGlideDirection(bool target) {
             // The standard interval derives its direction from the target's via the chosen

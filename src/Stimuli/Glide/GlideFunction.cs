@@ -1,8 +1,7 @@
 using UnityEngine;
 using System;
-using RALNOFEN.Utility;
-using RALNOFEN.Reporting;
-using RALNOFEN.Audio;
+using BGC.Utility;
+using BGC.Audio;
 
 namespace Stimuli.Glide {
     [PropertyChoiceTitle("Exponential")]

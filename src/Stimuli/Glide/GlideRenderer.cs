@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
-using RALNOFEN.Reporting;
-using RALNOFEN.Audio;
+using BGC.Audio;
 
 namespace Stimuli.Glide {
     public class GlideRenderer : SoundBase {
@@ -14,7 +13,7 @@ namespace Stimuli.Glide {
         protected override IBGCStream BuildBuffer(bool target, int index) {
             var duration = Stimulus.StimulusDuration.GetStimulusDuration(target);
             // The buffer length is rounded up, so 0.5 s at 44100 Hz gives 22050 samples.
-            var buffer = new SimpleAudioClip(new float[(int)Math.Ceiling(Stimulus.SamplingRate * duration)], 1);
+            var buffer = new SimpleAudioClip(new float[2 * (int)Math.Ceiling(Stimulus.SamplingRate * duration)], 2);
             // Every carrier tone is added into the same buffer, so the output level grows with the
             // number of tones.
             foreach (var comp in Stimulus.CarrierComposition.GetCarrierTones(target)) {

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using RALNOFEN.Utility;
-using RALNOFEN.Reporting;
+using BGC.Utility;
 
 namespace Stimuli.Glide {
     [PropertyChoiceTitle("Proportional")]

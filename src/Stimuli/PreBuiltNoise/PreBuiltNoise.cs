@@ -10,8 +10,6 @@ using BGC.IO;
 using BGC.Audio;
 using BGC.Audio.Filters;
 using BGC.Utility;
-using UnityEngine.Networking;
-using BGC.Debug;
 using BGC.Mathematics;
 
 

@@ -1,6 +1,6 @@
 using UnityEngine;
-using RALNOFEN.Audio;
-using RALNOFEN.Audio.Synthesis;
+using BGC.Audio;
+using BGC.Audio.Synthesis;
 
 namespace Stimuli.STM {
     public class ChiSTMRenderer : SoundBase {

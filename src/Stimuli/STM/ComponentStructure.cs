@@ -1,8 +1,7 @@
 using UnityEngine;
-using RALNOFEN.Audio.Synthesis;
-using RALNOFEN.Utility;
-using RALNOFEN.Mathematics;
-using RALNOFEN.Reporting;
+using BGC.Audio.Synthesis;
+using BGC.Utility;
+using BGC.Mathematics;
 
 namespace Stimuli.STM {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using BGC.Random;
 using UnityEngine;
 
 namespace Stimuli.Synthesized

@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BGC.Audio;
+using BGC.IO;
+using BGC.Users;
+using Stimuli;
+using Stimuli.Algorithms;
+using Stimuli.Algorithms.FixedCollection;
+using Stimuli.Algorithms.FixedPresentation;
+using Stimuli.DichoticSentences;
+using Stimuli.DigitSequence;
+using Stimuli.GapDetection;
+using Stimuli.SpatialRelease;
+using Stimuli.YesNo;
+using Study;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// One trial per task engine, answered through its buttons, as a battery stage; module audio is
+/// written by the test.
+/// </summary>
+[Collection("Scene")]
+public class EnginesTests
+{
+    private readonly MenuManager menuManager;
+    private bool finished;
+
+    public EnginesTests()
+    {
+        Environment.SetEnvironmentVariable("APP_DATA_PATH", Path.Combine(Path.GetTempPath(), "engines-tests-" + Guid.NewGuid().ToString("N")));
+        Environment.SetEnvironmentVariable("STUDY_SERVER_URL", "http://127.0.0.1:9");
+        Player.Reset();
+        menuManager = Program.BuildScene();
+        Player.Frame();
+        PlayerData.AddUser("Tester", "tester");
+        PlayerData.LogIn("Tester");
+    }
+
+    /// <summary>An assessment of one gap stimulus (or T), whose algorithm ends after one trial.</summary>
+    private static AssessmentInfo Assessment<TTask, TStimulus>(string name)
+        where TTask : StimulusPropertyGroup, ITaskConfiguration where TStimulus : StimulusBase
+    {
+        var assessment = new AssessmentInfo { Name = name };
+        var task = (TTask)assessment.CreateChild(typeof(TTask));
+        assessment.TaskConfiguration = task;
+        assessment.StimulusCollection.Stimuli.Add((StimulusBase)assessment.StimulusCollection.CreateChild(typeof(TStimulus)));
+        PropertyInfo algorithm = typeof(TTask).GetProperty("Algorithm");
+        if (algorithm.PropertyType == typeof(IResponseCollectionAlgorithm))
+        {
+            ((FixedCollectionAlgorithm)algorithm.GetValue(task)).Responses = 1;
+        }
+        else
+        {
+            var fixedPresentation = (FixedPresentationAlgorithm)task.CreateChild(typeof(FixedPresentationAlgorithm));
+            fixedPresentation.Trials = 1;
+            algorithm.SetValue(task, fixedPresentation);
+        }
+        return assessment;
+    }
+
+    private void RunStage(BatteryStage stage) =>
+        BatteryRunner.Instance.RunStages(new List<BatteryStage> { stage }, 0, () => finished = true);
+
+    private void WaitUntil(Func<bool> condition)
+    {
+        for (int i = 0; i < 300 && !condition(); i++)
+        {
+            Player.RunFor(0.05);
+        }
+        Assert.True(condition());
+    }
+
+    private T Control<T>(string path) where T : Component => menuManager.transform.Find(path).GetComponent<T>();
+
+    /// <summary>Waits for the button, clicks it, and waits for the stage to hand back.</summary>
+    private void Answer(string button)
+    {
+        WaitUntil(() => Control<Button>(button).interactable);
+        Assert.StartsWith("clicked", Player.Execute($"click {button}"));
+        WaitUntil(() => finished);
+    }
+
+    private static string Log(string name) =>
+        File.ReadAllText(Directory.GetFiles(LogManager.UserLogDirectory(PlayerData.UserName), name + "_*").Single());
+
+    private static string ModuleDir(Type library) => (string)library.GetField("moduleDir", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+    private static void WriteTone(string path, double frequency)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        float[] samples = Enumerable.Range(0, 2205).Select(i => (float)(0.1 * Math.Sin(2 * Math.PI * frequency * i / 44100.0))).ToArray();
+        WaveEncoding.SaveStream(path, new SimpleAudioClip(samples, 1), true);
+    }
+
+    [Fact]
+    public void FourIntervalTrialScoresTheInterval()
+    {
+        RunStage(new LocalAssessmentStageInfo(Assessment<FourInterval, GapDetectionStimulus>("QAAQ")));
+        Assert.Contains("not interactable", Player.Execute("click qaaqTaskEngine/interval1Button"));
+        Answer("qaaqTaskEngine/interval2Button");
+        Assert.Contains("\"ResponseInterval\":2", Log("QAAQ"));
+        Assert.Contains("TaskEnd", Log("QAAQ"));
+    }
+
+    [Fact]
+    public void DigitSequenceRefusesAnEmptyEntry()
+    {
+        DigitSequenceLibrary.Initialize();
+        foreach (int digit in new[] { 1, 2, 3, 4, 5, 6, 8, 9 })
+        {
+            WriteTone(Path.Combine(ModuleDir(typeof(DigitSequenceLibrary)), $"Digit_{digit:D2}.wav"), 200 * digit);
+        }
+        RunStage(new LocalAssessmentStageInfo(Assessment<DigitSequenceTask, DigitSequenceStimulus>("Digits")));
+        WaitUntil(() => Control<Button>("digitSequenceEngine/submitButton").interactable);
+        Player.Execute("click digitSequenceEngine/submitButton");
+        Assert.False(finished);
+        Player.Execute("type digitSequenceEngine/digitInput 123");
+        Answer("digitSequenceEngine/submitButton");
+        Assert.Contains("\"Response\":\"123\"", Log("Digits"));
+    }
+
+    [Fact]
+    public void DichoticSentencesTakeTwoPicks()
+    {
+        DichoticSentencesLibrary.Initialize();
+        for (int sentence = 1; sentence <= 6; sentence++)
+        {
+            WriteTone(Path.Combine(ModuleDir(typeof(DichoticSentencesLibrary)), $"DSI_{sentence}.wav"), 300 * sentence);
+        }
+        RunStage(new LocalAssessmentStageInfo(Assessment<DSITask, DichoticSentencesStimulus>("DSI")));
+        WaitUntil(() => Control<Button>("dichoticSentencesEngine/sentenceGrid/Sentence1").interactable);
+        Player.Execute("click dichoticSentencesEngine/Sentence1");
+        Assert.False(finished);
+        Answer("dichoticSentencesEngine/sentenceGrid/Sentence2");
+        Assert.Contains("\"Responses\":\"1,2\"", Log("DSI"));
+    }
+
+    [Fact]
+    public void CRMGridScoresColourAndNumber()
+    {
+        SpatialReleaseLibrary.Initialize();
+        string dir = ModuleDir(typeof(SpatialReleaseLibrary)), tone = Path.Combine(dir, "tone.wav");
+        WriteTone(tone, 500);
+        foreach (Talker talker in Enum.GetValues(typeof(Talker)))
+        {
+            Directory.CreateDirectory(Path.Combine(dir, talker.ToString()));
+            foreach (string callSign in SpatialReleaseLibrary.CallSigns)
+            {
+                foreach (string color in SpatialReleaseLibrary.Colors)
+                {
+                    for (int number = 1; number <= SpatialReleaseLibrary.NumberCount; number++)
+                    {
+                        File.Copy(tone, Path.Combine(dir, talker.ToString(), $"{callSign}_{color}_{number}.wav"), true);
+                    }
+                }
+            }
+        }
+        RunStage(new LocalAssessmentStageInfo(Assessment<CRMGrid, SpatialReleaseStimulus>("CRM")));
+        Answer("spatialReleaseTaskEngine/responseGrid/Red3");
+        Assert.Contains("\"Response\":\"Red3\"", Log("CRM"));
+    }
+
+    [Fact]
+    public void DialSubmitsTheTurnedStep()
+    {
+        RunStage(new LocalAssessmentStageInfo(Assessment<Stimuli.Dial.DialTask, GapDetectionStimulus>("Dial")));
+        WaitUntil(() => Control<Button>("dialTaskEngine/increaseButton").interactable);
+        Player.Execute("click dialTaskEngine/increaseButton");
+        Player.Execute("click dialTaskEngine/increaseButton");
+        Answer("dialTaskEngine/submitButton");
+        Assert.Contains("\"Step\":2", Log("Dial"));
+    }
+
+    [Fact]
+    public void YesNoAndSwipeTrialsEnd()
+    {
+        RunStage(new LocalAssessmentStageInfo(Assessment<YesNoTask, GapDetectionStimulus>("YesNo")));
+        Answer("yesNoTaskEngine/yesButton");
+        Assert.Contains("\"Response\":\"Yes\"", Log("YesNo"));
+
+        finished = false;
+        RunStage(new LocalAssessmentStageInfo(Assessment<REABXTask, GapDetectionStimulus>("Swipe")));
+        // The default target direction is right: right and left are the two swipes.
+        Assert.False(Control<Button>("_REABXTaskEngine/swipeUpButton").gameObject.activeSelf);
+        Answer("_REABXTaskEngine/swipeRightButton");
+        Assert.Contains("\"Swipe\":\"Right\"", Log("Swipe"));
+    }
+
+    [Fact]
+    public void MatrixReasoningScoresAfterTheTutorial()
+    {
+        RunStage(new MatrixReasoningStageInfo { ShowTutorial = true, ShowScore = true, FormNumber = 1 });
+        Player.RunFor(0.1);
+        Player.Execute("click matrixReasoningEngine/Option2");
+        Assert.Contains("Correct!", Player.Execute("show"));
+        Player.Execute("click matrixReasoningEngine/continueButton");
+        foreach (int option in new[] { 3, 1, 4, 2, 6, 1, 5, 1 })
+        {
+            Player.Execute($"click matrixReasoningEngine/optionGrid/Option{option}");
+        }
+        Assert.Contains("Score: 7 of 8", Player.Execute("show"));
+        Player.Execute("click matrixReasoningEngine/continueButton");
+        Assert.True(finished);
+        Assert.Contains("\"Score\":7", Log("MatrixReasoning"));
+    }
+
+    [Fact]
+    public void DogsAndMonkeysAnswersBySide()
+    {
+        RunStage(new DogsAndMonkeysStageInfo { ShowScore = false });
+        for (int trial = 0; trial < 24; trial++)
+        {
+            WaitUntil(() => Control<Button>("dogsAndMonkeysEngine/leftButton").interactable);
+            bool dogLeft = Control<Text>("dogsAndMonkeysEngine/leftStimulus").text == "Dog";
+            bool monkeyRight = Control<Text>("dogsAndMonkeysEngine/rightStimulus").text == "Monkey";
+            Player.Execute((dogLeft || monkeyRight) ? "click dogsAndMonkeysEngine/leftButton" : "click dogsAndMonkeysEngine/rightButton");
+        }
+        Assert.True(finished);
+        Assert.Contains("\"Accuracy\":1", Log("DogsAndMonkeys"));
+    }
+}
