@@ -8,6 +8,10 @@ using UnityEngine.UI;
 using BGC.Audio;
 using BGC.UI.Panels;
 using Study;
+using Stimuli.DichoticSentences;
+using Stimuli.DigitSequence;
+using Stimuli.PreBuiltNoise;
+using Stimuli.SpatialRelease;
 
 /// <summary>
 /// The start: builds the scene the way the engine would load it, then hands it to the player.
@@ -62,6 +66,17 @@ public static class Program
         {
             FillSerializedFields(component, sceneComponents);
         }
+
+        // The continuous noise plays on a clip player of its own, beside the stimuli's.
+        var noise = new GameObject("continuousClipPlayer");
+        noise.transform.SetParent(root.transform, false);
+        typeof(ContinuousClipPlayer).GetField("clipPlayer", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(noise.AddComponent<ContinuousClipPlayer>(), noise.AddComponent<BGCClipPlayer>());
+
+        DigitSequenceLibrary.Initialize();
+        DichoticSentencesLibrary.Initialize();
+        SpatialReleaseLibrary.Initialize();
+        PreBuiltNoiseLibrary.Initialize();
 
         Player.EndLoad();
         return menuManager;

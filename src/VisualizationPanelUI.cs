@@ -365,7 +365,7 @@ public class VisualizationPanelUI : ModePanel {
         Directory.CreateDirectory(directory);
 
         // Grid tasks save only the target sound at index 0.
-        if (assessment.TaskConfiguration is ICRMGridTask)
+        if (assessment.TaskConfiguration is ICRMGridTask || !fullStimulusSet)
         {
             // NextAvailableFilePath keeps repeated saves in the same folder from overwriting
             // earlier WAV files.

@@ -331,7 +331,7 @@ namespace UnityEngine
         }
 
         private static bool Shows(GameObject go) =>
-            go.m_Components.Any(c => c is Text || c is Selectable || (c is RawImage r && r.texture != null));
+            go.m_Components.Any(c => c is Text || c is Selectable || c is RawImage || c is Image);
 
         private static void Show(TextWriter output)
         {
@@ -385,12 +385,16 @@ namespace UnityEngine
                     return $"text {name}: \"{Escape(text.text)}\"";
                 case RawImage image when image.texture != null:
                     return $"image {name} ({image.texture.width}x{image.texture.height})";
+                case Image image when image.enabled && Hex(image.color) != "FFFFFFFF":
+                    return $"image {name} color #{Hex(image.color)}";
                 default:
                     return null;
             }
         }
 
         private static string Label(GameObject control) => control.GetComponentInChildren<Text>()?.text;
+
+        private static string Hex(Color32 c) => $"{c.r:X2}{c.g:X2}{c.b:X2}{c.a:X2}";
 
         private static string Escape(string text) => text.Replace("\r", "").Replace("\n", "\\n");
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Threading.Tasks;
 using UnityEngine;
 using BGC.Audio;
 using BGC.Audio.Filters;
@@ -47,7 +46,6 @@ namespace Stimuli.SpatialRelease
 
         private static string moduleDir = "";
         private static bool _initialized;
-        private static int _downloadsInProgress;
 
         public static void Initialize()
         {
@@ -59,21 +57,12 @@ namespace Stimuli.SpatialRelease
             moduleDir = DataManagement.PathForDataSubDirectory(MODULE_DIRECTORY, CRM_DIRECTORY);
         }
 
-        public static async Task WaitForLoaded()
-        {
-            while (_downloadsInProgress > 0)
-            {
-                await Task.Delay(100);
-            }
-        }
-
         private static string TalkerDir(Talker talker) => Path.Combine(moduleDir, talker.ToString());
 
         private static string ZipPath(Talker talker) => Path.Combine(moduleDir, $"{talker}.zip");
 
         public static void DownloadCRMTalker(Talker talker, Action<object, AsyncCompletedEventArgs> callback)
         {
-            _downloadsInProgress++;
             string outPath = ZipPath(talker);
             if (File.Exists(outPath))
             {
@@ -83,7 +72,6 @@ namespace Stimuli.SpatialRelease
             var webClient = new WebClient();
 
             webClient.DownloadFileCompleted += callback.Invoke;
-            webClient.DownloadFileCompleted += (s, e) => _downloadsInProgress--;
             webClient.DownloadFileAsync(new Uri($"{BASE_ADDRESS}/CRM/{talker}.zip"), outPath);
         }
 

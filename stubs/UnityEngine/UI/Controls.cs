@@ -198,17 +198,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class LayoutElement : MonoBehaviour
-    {
-        [SerializeField] private float m_MinHeight = -1;
-
-        public float minHeight
-        {
-            get => m_MinHeight;
-            set => m_MinHeight = value;
-        }
-    }
-
     /// <summary>Clips its children to its rectangle while enabled.</summary>
     public class RectMask2D : MonoBehaviour
     {
