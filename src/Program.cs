@@ -55,7 +55,7 @@ public static class Program
             sceneComponents.Add(child.AddComponent(field.FieldType));
         }
 
-        foreach (Type type in new[] { typeof(BGCClipPlayer), typeof(BatteryRunner) })
+        foreach (Type type in new[] { typeof(BGCClipPlayer), typeof(BatteryRunner), typeof(BGC.UI.CreateUserMenu) })
         {
             var child = new GameObject(char.ToLower(type.Name[0]) + type.Name.Substring(1));
             child.transform.SetParent(root.transform, false);

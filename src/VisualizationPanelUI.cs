@@ -294,7 +294,7 @@ public class VisualizationPanelUI : ModePanel {
     private void Update()
     {
         // Readiness is checked only for the interval currently selected in the dropdown.
-        if (waiting && stimCollection.SoundReady(CurrentInterval))
+        if (waiting && stimCollection.SoundReady(CurrentInterval) && stimCollection.cachedExceptions.Count == 0)
         {
             ObliterateWidgets();
 

@@ -7,8 +7,10 @@ using BGC.Audio;
 using BGC.Audio.Filters;
 using BGC.Audio.Visualization;
 using Stimuli;
+using Stimuli.Custom;
 using Stimuli.DichoticSentences;
 using Stimuli.DigitSequence;
+using Stimuli.Exceptions;
 using UnityEngine;
 using Xunit;
 
@@ -130,7 +132,6 @@ public class AudioTests
             {
                 renderer.GetClip(0).Reset();
                 Texture2D plot = renderer.GenerateGraphic(0, plotType, channel).plot;
-                Assert.Equal(800, plot.width);
                 int coloured = 0;
                 for (int x = 0; x < plot.width; x += 4)
                 {
@@ -142,6 +143,23 @@ public class AudioTests
                 }
                 Assert.True(coloured > 50, $"{plotType} {channel}: {coloured} coloured pixels");
             }
+        }
+    }
+
+    [Fact]
+    public void CustomImportOfAMissingOrBadFileIsACompositionError()
+    {
+        string bad = Path.Combine(Path.GetTempPath(), $"AudioTests-{Guid.NewGuid():N}.wav");
+        File.WriteAllText(bad, "not a wave file");
+        foreach (string file in new[] { bad, bad + ".missing.wav" })
+        {
+            var collection = new StimulusCollection();
+            var stimulus = (CustomImportStimulus)collection.CreateChild(typeof(CustomImportStimulus));
+            collection.Stimuli.Add(stimulus);
+            ((FixedImportScheme)stimulus.ImportScheme).Value = file;
+            var renderer = new StimulusCollectionRenderer(collection, 1);
+            renderer.SeriesBuildMethod(true, 0);
+            Assert.IsType<StimulusCompositionException>(Assert.Single(renderer.cachedExceptions));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BGC.Audio;
 using BGC.IO;
 using Stimuli;
@@ -37,15 +38,26 @@ public class PreviewTests
 
     private bool Interactable(string button) => menuManager.transform.Find("visualizationPanelUI/" + button).GetComponent<Button>().interactable;
 
+    /// <summary>The standard built too: the panel waits only for the interval shown, but saves both.</summary>
+    private bool StandardBuilt() => !menuManager.transform.Find("visualizationPanelUI/intervalDropdown").gameObject.activeSelf
+        || ((StimulusCollectionRenderer)typeof(VisualizationPanelUI).GetField("stimCollection", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(menuManager.GetComponentInChildren<VisualizationPanelUI>())).SoundReady(1);
+
     private void Open(AssessmentInfo assessment)
     {
         menuManager.PushSharedAssessmentToEditor(assessment);
-        Player.Execute("click previewButton");
-        for (int i = 0; i < 200 && !Interactable("regenerateButton"); i++)
+        Click("previewButton");
+    }
+
+    /// <summary>Clicks, then waits for the rebuilt set (or its error) to enable regenerate.</summary>
+    private void Click(string button)
+    {
+        Assert.StartsWith("clicked", Player.Execute("click " + button));
+        for (int i = 0; i < 200 && !(Interactable("regenerateButton") && StandardBuilt()); i++)
         {
             Player.RunFor(0.05);
         }
-        Assert.True(Interactable("regenerateButton"));
+        Assert.True(Interactable("regenerateButton") && StandardBuilt());
     }
 
     [Fact]
@@ -58,8 +70,7 @@ public class PreviewTests
 
         float[] samples = Enumerable.Range(0, 4410).Select(i => (float)(0.1 * Math.Sin(i / 10.0))).ToArray();
         WaveEncoding.SaveStream(Path.Combine(DataManagement.PathForDataSubDirectory("Modules", "Custom"), "test.wav"), new SimpleAudioClip(samples, 1), true);
-        Player.Execute("click regenerateButton");
-        Player.RunFor(0.5);
+        Click("regenerateButton");
         Assert.True(Interactable("saveWavButton"));
         Player.Execute("click saveWavButton");
         Player.Execute("click saveWavButton");
@@ -84,11 +95,8 @@ public class PreviewTests
         Assert.DoesNotContain("intervalDropdown", Player.Execute("show"));
 
         Player.Execute("click simulateParametersButton");
-        Player.Execute("click simulateCorrectButton");
-        Player.RunFor(0.5);
+        Click("simulateCorrectButton");
         Assert.Contains("parameterText1: \"Trial: 2\\nGapDuration: 4\"", Player.Execute("show"));
-        Player.Execute("click simulateRestartButton");
-        Assert.Contains("Trial: 1\\n", Player.Execute("show"));
 
         string png = Path.Combine(Application.persistentDataPath, "plot.png");
         Player.Execute("pick plotTypeDropdown 2");
@@ -96,5 +104,7 @@ public class PreviewTests
         Assert.True(new FileInfo(png).Length > 100);
         Player.Execute("click saveWavButton");
         Assert.Single(Directory.GetFiles(Directory.GetDirectories(DataManagement.PathForDataDirectory("Stimuli")).Single(), "*.wav"));
+        Player.Execute("click simulateRestartButton");
+        Assert.Contains("Trial: 1\\n", Player.Execute("show"));
     }
 }

@@ -130,7 +130,7 @@ public static class SoundExceptionMonitor
             Exception exception;
             lock (renderer.cachedExceptions)
             {
-                if (!renderer.cachedExceptions.TryDequeue(out exception))
+                if (!renderer.cachedExceptions.TryPeek(out exception))
                 {
                     return;
                 }
@@ -142,6 +142,11 @@ public static class SoundExceptionMonitor
 
             Debug.LogError($"Stimulus build failed: {message}");
             renderer.errorReport = string.IsNullOrEmpty(renderer.errorReport) ? message : $"{renderer.errorReport}\n{message}";
+            // Dequeued only once reported, so a caller that finds the queue empty also finds the report.
+            lock (renderer.cachedExceptions)
+            {
+                renderer.cachedExceptions.TryDequeue(out _);
+            }
         }
     }
 }

@@ -94,7 +94,8 @@ public static class StudyServer
     {
         string path = Uri.UnescapeDataString(uri.AbsolutePath);
         string file = Path.GetFileName(path);
-        switch (uri.Host, method, path)
+        // Sent straight here (STUDY_SERVER_URL pointing at the stand-in) it is the study server.
+        switch (uri.IsLoopback ? "study.example" : uri.Host, method, path)
         {
             case ("study.example", "GET", "/version"):
                 return Json(new JsonObject { ["accepted"] = true });

@@ -9,11 +9,13 @@ using BGC.Web;
 namespace BGC.UI
 {
     /// <summary>
-    /// A form in the scene (created active; it hides itself in Awake) asking for the new user's name.
+    /// A form in the scene (created active; it hides itself in Awake) asking for the new user's name
+    /// and the code of the study the user joins.
     /// </summary>
     public class CreateUserMenu : MonoBehaviour
     {
         [SerializeField] private InputField userNameInput;
+        [SerializeField] private InputField studyCodeInput;
         [SerializeField] private Button createButton;
         [SerializeField] private Button cancelButton;
         [SerializeField] private Text messageText;
@@ -33,8 +35,8 @@ namespace BGC.UI
         }
 
         /// <summary>
-        /// Asks for a user name, has the study server create the user for the game, and hands the
-        /// name and the server's data on the user to userCreated (which returns false on failure).
+        /// Asks for a user name and a study code, has the study server create the user of the study for
+        /// the game, and hands the name and the server's data on the user to userCreated (which returns false on failure).
         /// </summary>
         public static void OnlineOnly(StatusPanel statusPanel, string gameName, Func<string, JsonObject, bool> userCreated)
         {
@@ -48,7 +50,8 @@ namespace BGC.UI
             instance.gameName = gameName;
             instance.userCreated = userCreated;
             instance.userNameInput.text = "";
-            instance.messageText.text = "Enter the new user's ID";
+            instance.studyCodeInput.text = "";
+            instance.messageText.text = "Enter the new user's ID and the study code";
             instance.gameObject.SetActive(true);
         }
 
@@ -61,6 +64,13 @@ namespace BGC.UI
                 return;
             }
 
+            string studyCode = studyCodeInput.text.Trim();
+            if (studyCode.Length == 0)
+            {
+                messageText.text = "The study code may not be empty";
+                return;
+            }
+
             gameObject.SetActive(false);
             statusPanel.gameObject.SetActive(true);
             statusPanel.Title = "Creating User";
@@ -69,7 +79,7 @@ namespace BGC.UI
             JsonObject serverData;
             try
             {
-                serverData = await AWSServer.CreateUser(gameName, userName);
+                serverData = await AWSServer.CreateUser(gameName, userName, studyCode);
             }
             catch (Exception e)
             {

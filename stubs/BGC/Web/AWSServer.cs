@@ -49,10 +49,10 @@ namespace BGC.Web
             callback(connected, accepted);
         }
 
-        /// <summary>Has the server create the user of the game; the server's data on the user.</summary>
-        internal static Task<JsonObject> CreateUser(string gameName, string userName) =>
+        /// <summary>Has the server create the user of the game in the study of the code; the server's data on the user.</summary>
+        internal static Task<JsonObject> CreateUser(string gameName, string userName, string studyCode) =>
             SendForJson(HttpMethod.Post, "users",
-                new JsonObject().Add("game", gameName).Add("userName", userName).ToString());
+                new JsonObject().Add("game", gameName).Add("userName", userName).Add("studyCode", studyCode).ToString());
 
         /// <summary>Stores the file's bytes on the server at the path.</summary>
         internal static async Task PutFile(string path, byte[] contents)
