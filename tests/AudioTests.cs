@@ -16,43 +16,13 @@ using Xunit;
 
 /// <summary>
 /// The renderer's saving and plots, and the digit and sentence libraries, on module WAV files the
-/// test writes (a tone per item) into the folders the libraries read. Other test classes write
-/// there too: the engine tests run in the same collection, and the stimulus tests write the same
-/// files once, before these read them.
+/// test writes (a tone per item) into the folders the libraries read.
 /// </summary>
-[Collection("Scene")]
 public class AudioTests
 {
-    private const int ToneSamples = 4410;
-
-    static AudioTests()
+    public AudioTests()
     {
-        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(StimuliTests).TypeHandle);
-        DigitSequenceLibrary.Initialize();
-        DichoticSentencesLibrary.Initialize();
-        foreach (int digit in new[] { 1, 2, 3, 4, 5, 6, 8, 9 })
-        {
-            WriteTone(ModuleFile(typeof(DigitSequenceLibrary), $"Digit_{digit:D2}.wav"), 200 * digit);
-        }
-        for (int sentence = 1; sentence <= 6; sentence++)
-        {
-            WriteTone(ModuleFile(typeof(DichoticSentencesLibrary), $"DSI_{sentence}.wav"), 300 * sentence);
-        }
-    }
-
-    /// <summary>The libraries keep the folder of the first data path they saw, so files go there.</summary>
-    private static string ModuleFile(Type library, string name) =>
-        Path.Combine((string)library.GetField("moduleDir", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), name);
-
-    private static void WriteTone(string path, double frequency)
-    {
-        if (File.Exists(path))
-        {
-            return;
-        }
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        float[] samples = Enumerable.Range(0, ToneSamples).Select(i => (float)(0.1 * Math.Sin(2 * Math.PI * frequency * i / 44100.0))).ToArray();
-        WaveEncoding.SaveStream(path, new SimpleAudioClip(samples, 1), true);
+        TestModules.WriteDigitsAndSentences();
     }
 
     private static float[] Load(string path, out int channels)
@@ -84,8 +54,8 @@ public class AudioTests
     {
         var clips = new[]
         {
-            (DigitSequenceLibrary.GetDigitClip(4), ModuleFile(typeof(DigitSequenceLibrary), "Digit_04.wav")),
-            (DichoticSentencesLibrary.GetSentenceTrack(2), ModuleFile(typeof(DichoticSentencesLibrary), "DSI_3.wav"))
+            (DigitSequenceLibrary.GetDigitClip(4), Path.Combine(TestModules.Dir(typeof(DigitSequenceLibrary)), "Digit_04.wav")),
+            (DichoticSentencesLibrary.GetSentenceTrack(2), Path.Combine(TestModules.Dir(typeof(DichoticSentencesLibrary)), "DSI_3.wav"))
         };
         foreach ((IBGCStream clip, string file) in clips)
         {
@@ -114,7 +84,7 @@ public class AudioTests
             float[] samples = Load(path, out int channels);
             Assert.Equal(2, channels);
             int digitsLength = renderer.GetDigitSequenceRenderer().GetSequence()
-                .Sum(d => Load(ModuleFile(typeof(DigitSequenceLibrary), $"Digit_{d:D2}.wav"), out _).Length + 2 * 1024);
+                .Sum(d => Load(Path.Combine(TestModules.Dir(typeof(DigitSequenceLibrary)), $"Digit_{d:D2}.wav"), out _).Length + 2 * 1024);
             Assert.Equal(digitsLength + 2 * 4410, samples.Length / 2);
             rms[i] = Rms(samples, 0, samples.Length);
         }

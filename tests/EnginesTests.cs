@@ -24,7 +24,6 @@ using Xunit;
 /// One trial per task engine, answered through its buttons, as a battery stage; module audio is
 /// written by the test.
 /// </summary>
-[Collection("Scene")]
 public class EnginesTests
 {
     private readonly MenuManager menuManager;
@@ -88,15 +87,6 @@ public class EnginesTests
     private static string Log(string name) =>
         File.ReadAllText(Directory.GetFiles(LogManager.UserLogDirectory(PlayerData.UserName), name + "_*").Single());
 
-    private static string ModuleDir(Type library) => (string)library.GetField("moduleDir", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-    private static void WriteTone(string path, double frequency)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        float[] samples = Enumerable.Range(0, 2205).Select(i => (float)(0.1 * Math.Sin(2 * Math.PI * frequency * i / 44100.0))).ToArray();
-        WaveEncoding.SaveStream(path, new SimpleAudioClip(samples, 1), true);
-    }
-
     [Fact]
     public void FourIntervalTrialScoresTheInterval()
     {
@@ -110,11 +100,7 @@ public class EnginesTests
     [Fact]
     public void DigitSequenceRefusesAnEmptyEntry()
     {
-        DigitSequenceLibrary.Initialize();
-        foreach (int digit in new[] { 1, 2, 3, 4, 5, 6, 8, 9 })
-        {
-            WriteTone(Path.Combine(ModuleDir(typeof(DigitSequenceLibrary)), $"Digit_{digit:D2}.wav"), 200 * digit);
-        }
+        TestModules.WriteDigitsAndSentences();
         RunStage(new LocalAssessmentStageInfo(Assessment<DigitSequenceTask, DigitSequenceStimulus>("Digits")));
         WaitUntil(() => Control<Button>("digitSequenceEngine/submitButton").interactable);
         Player.Execute("click digitSequenceEngine/submitButton");
@@ -127,11 +113,7 @@ public class EnginesTests
     [Fact]
     public void DichoticSentencesTakeTwoPicks()
     {
-        DichoticSentencesLibrary.Initialize();
-        for (int sentence = 1; sentence <= 6; sentence++)
-        {
-            WriteTone(Path.Combine(ModuleDir(typeof(DichoticSentencesLibrary)), $"DSI_{sentence}.wav"), 300 * sentence);
-        }
+        TestModules.WriteDigitsAndSentences();
         RunStage(new LocalAssessmentStageInfo(Assessment<DSITask, DichoticSentencesStimulus>("DSI")));
         WaitUntil(() => Control<Button>("dichoticSentencesEngine/sentenceGrid/Sentence1").interactable);
         Player.Execute("click dichoticSentencesEngine/Sentence1");
@@ -143,9 +125,8 @@ public class EnginesTests
     [Fact]
     public void CRMGridScoresColourAndNumber()
     {
-        SpatialReleaseLibrary.Initialize();
-        string dir = ModuleDir(typeof(SpatialReleaseLibrary)), tone = Path.Combine(dir, "tone.wav");
-        WriteTone(tone, 500);
+        string dir = TestModules.Dir(typeof(SpatialReleaseLibrary)), tone = Path.Combine(dir, "tone.wav");
+        TestModules.WriteTone(tone, 500);
         foreach (Talker talker in Enum.GetValues(typeof(Talker)))
         {
             Directory.CreateDirectory(Path.Combine(dir, talker.ToString()));

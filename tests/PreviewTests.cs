@@ -14,7 +14,6 @@ using Xunit;
 /// <summary>
 /// The stimulus preview, opened from the assessment screen and driven through its buttons.
 /// </summary>
-[Collection("Scene")]
 public class PreviewTests
 {
     private readonly MenuManager menuManager;

@@ -6,7 +6,6 @@ using Study;
 using UnityEngine;
 using Xunit;
 
-[Collection("Scene")]
 public class ScreensTests
 {
     private readonly MenuManager menuManager;

@@ -18,31 +18,9 @@ using Xunit;
 /// </summary>
 public class StimuliTests
 {
-    private static readonly string dataPath = Path.Combine(Path.GetTempPath(), "StimuliTests-" + Guid.NewGuid().ToString("N"));
-
-    static StimuliTests()
+    public StimuliTests()
     {
-        Environment.SetEnvironmentVariable("APP_DATA_PATH", dataPath);
-        DigitSequenceLibrary.Initialize();
-        DichoticSentencesLibrary.Initialize();
-        SpatialReleaseLibrary.Initialize();
-
-        string modules = Path.Combine(dataPath, "Modules");
-        foreach (int digit in new[] { 1, 2, 3, 4, 5, 6, 8, 9 })
-        {
-            WriteTone(Path.Combine(modules, "Digits", $"Digit_{digit:D2}.wav"), 200 * digit);
-        }
-        for (int sentence = 1; sentence <= 6; sentence++)
-        {
-            WriteTone(Path.Combine(modules, "DSI", $"DSI_{sentence}.wav"), 300 * sentence);
-        }
-    }
-
-    private static void WriteTone(string path, double frequency)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        float[] samples = Enumerable.Range(0, 4410).Select(i => (float)(0.1 * Math.Sin(2 * Math.PI * frequency * i / 44100.0))).ToArray();
-        WaveEncoding.SaveStream(path, new SimpleAudioClip(samples, 1), true);
+        TestModules.WriteDigitsAndSentences();
     }
 
     private static (StimulusCollection, T) Collection<T>() where T : StimulusBase
@@ -64,6 +42,11 @@ public class StimuliTests
     [Fact]
     public void MissingModuleFileRaisesCompositionException()
     {
+        string talkers = TestModules.Dir(typeof(SpatialReleaseLibrary));
+        if (Directory.Exists(talkers))
+        {
+            Directory.Delete(talkers, true);
+        }
         var (collection, _) = Collection<SpatialReleaseStimulus>();
         var renderer = new StimulusCollectionRenderer(collection, 1);
 

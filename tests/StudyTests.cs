@@ -16,7 +16,6 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The login screen against the study server stand-in (stubs/Server), run in-process on a free loopback port.</summary>
-[Collection("Scene")]
 public class StudyTests
 {
     private static readonly string serverData = Path.Combine(Path.GetTempPath(), "study-server-" + Guid.NewGuid().ToString("N"));
@@ -55,8 +54,11 @@ public class StudyTests
         // The libraries keep the module folders of the first data path: empty them.
         foreach (Type library in new[] { typeof(DigitSequenceLibrary), typeof(DichoticSentencesLibrary), typeof(SpatialReleaseLibrary), typeof(PreBuiltNoiseLibrary) })
         {
-            Directory.Delete(ModuleDir(library), true);
-            Directory.CreateDirectory(ModuleDir(library));
+            if (Directory.Exists(TestModules.Dir(library)))
+            {
+                Directory.Delete(TestModules.Dir(library), true);
+            }
+            Directory.CreateDirectory(TestModules.Dir(library));
         }
         WaitFor("continueButton");
         Player.Execute("click continueButton");
@@ -134,7 +136,6 @@ public class StudyTests
         Assert.True(login.PrepareProtocol("Bob"));
     }
 
-    private static string ModuleDir(Type library) => (string)library.GetField("moduleDir", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
     [Fact]
     public void DownloadRequirementsFetchesEveryStageThenStartsTheSession()

@@ -22,7 +22,9 @@ namespace Stimuli
                          typeof(CRMGrid),
                          typeof(DichoticSentences.DSITask),
                          typeof(DigitSequence.DigitSequenceTask),
-                         typeof(Dial.DialTask))]
+                         typeof(Dial.DialTask),
+                         typeof(YesNo.YesNoTask),
+                         typeof(REABXTask))]
         public ITaskConfiguration TaskConfiguration { get; set; }
 
         [AppendSelection(typeof(TestingFeatures))]
