@@ -105,9 +105,13 @@ public class EnginesTests
         WaitUntil(() => Control<Button>("digitSequenceEngine/submitButton").interactable);
         Player.Execute("click digitSequenceEngine/submitButton");
         Assert.False(finished);
-        Player.Execute("type digitSequenceEngine/digitInput 123");
+        var renderer = (StimulusCollectionRenderer)typeof(TaskEngine).GetField("stimCollection", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(menuManager.GetComponentInChildren<DigitSequenceEngine>(true));
+        string heard = string.Concat(renderer.GetDigitSequenceRenderer().GetSequence());
+        Player.Execute($"type digitSequenceEngine/digitInput {heard}");
         Answer("digitSequenceEngine/submitButton");
-        Assert.Contains("\"Response\":\"123\"", Log("Digits"));
+        Assert.Contains($"\"Response\":\"{heard}\"", Log("Digits"));
+        Assert.Contains("\"Correct\":true", Log("Digits"));
     }
 
     [Fact]

@@ -51,6 +51,23 @@ public class ScreensTests
     }
 
     [Fact]
+    public void PreviewClosesToTheAssessmentScreenAndBackGoesHome()
+    {
+        var assessment = new Stimuli.AssessmentInfo { Name = "Gap" };
+        assessment.TaskConfiguration = (Stimuli.ITaskConfiguration)assessment.CreateChild(typeof(Stimuli.FourInterval));
+        assessment.StimulusCollection.Stimuli.Add((Stimuli.StimulusBase)assessment.StimulusCollection.CreateChild(typeof(Stimuli.GapDetection.GapDetectionStimulus)));
+        menuManager.PushSharedAssessmentToEditor(assessment);
+        Assert.Contains("Gap", Player.Execute("show"));
+        Player.Execute("click previewButton");
+        Assert.True(Shown("visualizationPanelUI"));
+        Player.RunFor(0.5);
+        Player.Execute("click closeButton");
+        Assert.True(Shown("assessmentSettingsUI"));
+        Player.Execute("click backButton");
+        Assert.True(Shown("settingsMenu"));
+    }
+
+    [Fact]
     public void BreakEndsByItselfWhenAsked()
     {
         bool finished = false;

@@ -127,7 +127,7 @@ public class StudyTests
         Assert.Contains("Invalid protocolKey", Player.Execute("show"));
 
         RALNOFENScience.ProtocolKey = "Demo";
-        ProtocolManager.ElementNumber = 1;
+        ProtocolManager.ElementNumber = 3;
         Assert.True(login.PrepareProtocol("Bob"));
         Assert.Equal((1, 0), (ProtocolManager.SessionNumber, ProtocolManager.ElementNumber));
 
