@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using BGC.Utility;
 using BGC.Scripting;
-using BGC.UI;
 using BGC.Users;
 using BGC.UI.Dialogs;
 using BGC.UI.Panels;

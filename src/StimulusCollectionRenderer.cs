@@ -8,7 +8,6 @@ using BGC.Audio.AnalyticStreams;
 using BGC.Audio.Filters;
 using BGC.Audio.Visualization;
 using BGC.Mathematics;
-using BGC.Study;
 using Stimuli;
 using Stimuli.DichoticSentences;
 using Stimuli.DigitSequence;

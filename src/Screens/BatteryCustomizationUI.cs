@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using BGC.UI.Panels;
 using Serialization;
-using Study;
 
 /// <summary>
 /// Shows a battery's stages, one button each: an assessment opens in the assessment screen, a

@@ -1,5 +1,3 @@
-using BGC.Extensions;
-using BGC.Utility;
 using UnityEngine;
 using System.Collections.Generic;
 

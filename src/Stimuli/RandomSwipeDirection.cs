@@ -1,4 +1,3 @@
-using BGC.Utility;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using BGC.Audio;
 using UnityEngine;
 using UnityEngine.UI;
 

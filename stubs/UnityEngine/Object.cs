@@ -1,6 +1,4 @@
 // Stand-in for the engine's object model (UnityEngine): Object, Component, Behaviour, MonoBehaviour.
-using System;
-
 namespace UnityEngine
 {
     /// <summary>

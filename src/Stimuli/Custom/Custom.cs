@@ -4,7 +4,6 @@ using UnityEngine;
 
 using BGC.Audio;
 using BGC.Audio.Filters;
-using BGC.UI.Panels;
 using BGC.IO;
 
 using Stimuli.Exceptions;

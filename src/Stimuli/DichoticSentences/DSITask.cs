@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using BGC.UI.Panels;
-using BGC.Utility;
 
 using Stimuli.Algorithms;
 using Stimuli.Algorithms.SimpleStaircase;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BGC.Audio;
 using BGC.Audio.Filters;
-using BGC.Audio.Synthesis;
 using BGC.DataStructures.Generic;
-using BGC.Extensions;
 namespace Stimuli.DichoticSentences
 {
     public class DichoticSentencesRenderer : SoundBase

@@ -1,4 +1,3 @@
-using BGC.Audio;
 using Stimuli.Transforms;
 namespace Stimuli.DichoticSentences
 {

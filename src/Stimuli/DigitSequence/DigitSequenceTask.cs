@@ -1,4 +1,3 @@
-using BGC.Extensions;
 using Stimuli.Algorithms;
 using Stimuli.Algorithms.AdaptiveScan;
 using Stimuli.Algorithms.ConstantStimulus;

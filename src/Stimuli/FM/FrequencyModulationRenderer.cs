@@ -1,5 +1,4 @@
 using BGC.Audio;
-using BGC.Mathematics;
 using System;
 using UnityEngine;
 

@@ -1,7 +1,3 @@
-using BGC.Audio;
-using BGC.Audio.Envelopes;
-using BGC.Mathematics;
-using BGC.Utility;
 using UnityEngine;
 
 namespace Stimuli.GapDetection {

@@ -1,4 +1,3 @@
-using BGC.Utility;
 using UnityEngine;
 
 namespace Stimuli.Glide {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BGC.Utility;
 
 namespace Stimuli.Glide {
     /// <summary>

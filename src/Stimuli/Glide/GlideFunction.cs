@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using BGC.Utility;
 using BGC.Audio;
 
 namespace Stimuli.Glide {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using BGC.Utility;
 
 namespace Stimuli.Glide {
     [PropertyChoiceTitle("Proportional")]

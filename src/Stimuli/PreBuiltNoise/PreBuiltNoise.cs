@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using BGC.IO;
 using BGC.Audio;
 using BGC.Audio.Filters;
-using BGC.Utility;
 using BGC.Mathematics;
 
 

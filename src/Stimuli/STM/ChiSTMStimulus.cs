@@ -1,5 +1,4 @@
 using UnityEngine;
-using BGC.Utility;
 
 namespace Stimuli.STM {
     [PropertyChoiceTitle("STM (Chi)", "ChiSTM")]

@@ -1,7 +1,5 @@
 using UnityEngine;
 using BGC.Audio.Synthesis;
-using BGC.Utility;
-using BGC.Mathematics;
 
 namespace Stimuli.STM {
     /// <summary>

@@ -1,8 +1,6 @@
 namespace Stimuli.YesNo
 {
     using UnityEngine;
-    using BGC.Audio;
-    using BGC.IO;
 
     [PropertyGroupTitle("Catch Trials", "")]
     public interface ICatchTrialScheme : IPropertyGroup

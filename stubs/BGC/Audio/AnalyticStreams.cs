@@ -1,6 +1,5 @@
 // Replacement for the maker's tools library (BGC.Audio.AnalyticStreams): analytic signal and Hilbert envelope.
 using System;
-using BGC.Audio.Filters;
 using BGC.Mathematics;
 
 namespace BGC.Audio.AnalyticStreams

@@ -1,7 +1,6 @@
 // Replacement for the maker's tools library (BGC.Audio.Synthesis): silence, white noise and spectro-temporal ripples.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using BGC.Mathematics;
 
 namespace BGC.Audio.Synthesis
