@@ -136,7 +136,7 @@ public static class Program
                 {
                     GameObject child = NewChild(component, field.Name);
                     target = child.GetComponent(type) ?? child.AddComponent(type);
-                    if (type.Namespace == null || !type.Namespace.StartsWith("UnityEngine") && !type.Namespace.StartsWith("TMPro"))
+                    if (type.Namespace == null || !type.Namespace.StartsWith("UnityEngine"))
                     {
                         FillSerializedFields(target, sceneComponents);
                     }

@@ -31,11 +31,7 @@ public class EnginesTests
 
     public EnginesTests()
     {
-        Environment.SetEnvironmentVariable("APP_DATA_PATH", Path.Combine(Path.GetTempPath(), "engines-tests-" + Guid.NewGuid().ToString("N")));
-        Environment.SetEnvironmentVariable("STUDY_SERVER_URL", "http://127.0.0.1:9");
-        Player.Reset();
-        menuManager = Program.BuildScene();
-        Player.Frame();
+        menuManager = TestModules.NewScene("engines-tests");
         PlayerData.AddUser("Tester", "tester");
         PlayerData.LogIn("Tester");
     }

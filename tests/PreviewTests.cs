@@ -20,11 +20,7 @@ public class PreviewTests
 
     public PreviewTests()
     {
-        Environment.SetEnvironmentVariable("APP_DATA_PATH", Path.Combine(Path.GetTempPath(), "preview-tests-" + Guid.NewGuid().ToString("N")));
-        Environment.SetEnvironmentVariable("STUDY_SERVER_URL", "http://127.0.0.1:9");
-        Player.Reset();
-        menuManager = Program.BuildScene();
-        Player.Frame();
+        menuManager = TestModules.NewScene("preview-tests");
     }
 
     private static AssessmentInfo Assessment<TTask, TStimulus>(string name) where TTask : ITaskConfiguration where TStimulus : StimulusBase

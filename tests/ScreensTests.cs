@@ -12,13 +12,7 @@ public class ScreensTests
 
     public ScreensTests()
     {
-        string dataPath = Path.Combine(Path.GetTempPath(), "screens-tests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("APP_DATA_PATH", dataPath);
-        // A closed local port: the start-up version check fails at once and stays on this machine.
-        Environment.SetEnvironmentVariable("STUDY_SERVER_URL", "http://127.0.0.1:9");
-        Player.Reset();
-        menuManager = Program.BuildScene();
-        Player.Frame();
+        menuManager = TestModules.NewScene("screens-tests");
         PlayerData.AddUser("Tester", "tester");
         PlayerData.LogIn("Tester");
     }

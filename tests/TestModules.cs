@@ -7,6 +7,7 @@ using BGC.Audio;
 using Stimuli.DichoticSentences;
 using Stimuli.DigitSequence;
 using Stimuli.SpatialRelease;
+using UnityEngine;
 using Xunit;
 
 // The scene, the player and the module libraries are static: the tests run one at a time.
@@ -25,6 +26,20 @@ public static class TestModules
         DigitSequenceLibrary.Initialize();
         DichoticSentencesLibrary.Initialize();
         SpatialReleaseLibrary.Initialize();
+    }
+
+    /// <summary>
+    /// A new scene, as the start builds it, on a fresh data folder; the start-up version check
+    /// goes to a closed local port, so it fails at once and stays on this machine.
+    /// </summary>
+    public static MenuManager NewScene(string name)
+    {
+        Environment.SetEnvironmentVariable("APP_DATA_PATH", Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N")));
+        Environment.SetEnvironmentVariable("STUDY_SERVER_URL", "http://127.0.0.1:9");
+        Player.Reset();
+        MenuManager menuManager = Program.BuildScene();
+        Player.Frame();
+        return menuManager;
     }
 
     public static string Dir(Type library) =>

@@ -35,19 +35,7 @@ public class DigitSequenceEngine : TaskEngine
         stimCollection.BuildSet(new[] { true });
     }
 
-    protected override void PresentTrial()
-    {
-        if (Parameters.Interruptible)
-        {
-            // The participant may answer while the digits play.
-            PlayClip(0, () => { });
-            OpenResponse();
-        }
-        else
-        {
-            PlayClip(0, OpenResponse);
-        }
-    }
+    protected override void PresentTrial() => PlaySingleSound(Parameters.Interruptible);
 
     protected override void ShowResponse()
     {

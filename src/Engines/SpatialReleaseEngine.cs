@@ -51,19 +51,7 @@ public class SpatialReleaseEngine : TaskEngine
         stimCollection.BuildSet(new[] { true });
     }
 
-    protected override void PresentTrial()
-    {
-        if (Parameters.Interruptible)
-        {
-            // The grid opens at once, and an answer stops the playback.
-            PlayClip(0, () => { });
-            OpenResponse();
-        }
-        else
-        {
-            PlayClip(0, OpenResponse);
-        }
-    }
+    protected override void PresentTrial() => PlaySingleSound(Parameters.Interruptible);
 
     protected override void ShowResponse()
     {

@@ -182,6 +182,23 @@ public abstract class TaskEngine : EngineScreen
     }
 
     /// <summary>
+    /// Plays the trial's single sound; an interruptible task opens the response at once, else
+    /// once the sound has played.
+    /// </summary>
+    protected void PlaySingleSound(bool interruptible)
+    {
+        if (interruptible)
+        {
+            PlayClip(0, () => { });
+            OpenResponse();
+        }
+        else
+        {
+            PlayClip(0, OpenResponse);
+        }
+    }
+
+    /// <summary>
     /// Shows the response controls and starts the response timer.
     /// </summary>
     protected void OpenResponse()

@@ -9,7 +9,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using TMPro;
 using UnityEngine.UI;
 
 namespace UnityEngine
@@ -168,7 +167,7 @@ namespace UnityEngine
                         button.onClick.Invoke();
                         break;
                     case "type":
-                        Selectable input = (Selectable)target.GetComponent<InputField>() ?? target.GetComponent<TMP_InputField>();
+                        InputField input = target.GetComponent<InputField>();
                         if (input is null)
                         {
                             output.WriteLine($"error: {target.name} is no input field");
@@ -179,16 +178,8 @@ namespace UnityEngine
                             return output.ToString();
                         }
                         output.WriteLine($"typed \"{arg}\" into {target.name}");
-                        if (input is InputField field)
-                        {
-                            field.text = arg;
-                            field.onEndEdit.Invoke(field.text);
-                        }
-                        else if (input is TMP_InputField tmpField)
-                        {
-                            tmpField.text = arg;
-                            tmpField.onEndEdit.Invoke(tmpField.text);
-                        }
+                        input.text = arg;
+                        input.onEndEdit.Invoke(input.text);
                         break;
                     case "pick" when Control<Dropdown>(target, output) is Dropdown dropdown:
                         if (!int.TryParse(arg, out int index) || index < 0 || index >= dropdown.options.Count)
@@ -372,8 +363,6 @@ namespace UnityEngine
                     string label = Label(c.gameObject);
                     return $"button {name}{(label != null && label != name ? $" \"{Escape(label)}\"" : "")}{off}";
                 case InputField field:
-                    return $"input {name} = \"{Escape(field.text)}\"{off}";
-                case TMP_InputField field:
                     return $"input {name} = \"{Escape(field.text)}\"{off}";
                 case Dropdown d:
                     string options = string.Join(", ", d.options.Select((o, i) => $"{i} \"{Escape(o.text)}\""));
