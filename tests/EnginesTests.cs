@@ -158,6 +158,20 @@ public class EnginesTests
     }
 
     [Fact]
+    public void DialSubmittedBeforeItsRebuildIsNotPresentedAgain()
+    {
+        AssessmentInfo assessment = Assessment<Stimuli.Dial.DialTask, GapDetectionStimulus>("Dial");
+        ((FixedCollectionAlgorithm)((Stimuli.Dial.DialTask)assessment.TaskConfiguration).Algorithm).Responses = 2;
+        RunStage(new LocalAssessmentStageInfo(assessment));
+        WaitUntil(() => Control<Button>("dialTaskEngine/increaseButton").interactable);
+        Player.Execute("click dialTaskEngine/increaseButton");
+        Player.Execute("click dialTaskEngine/submitButton");
+        // The intertrial interval (500 ms) is silent.
+        Player.RunFor(0.3);
+        Assert.False(Control<BGCClipPlayer>("bGCClipPlayer").IsPlaying);
+    }
+
+    [Fact]
     public void YesNoAndSwipeTrialsEnd()
     {
         RunStage(new LocalAssessmentStageInfo(Assessment<YesNoTask, GapDetectionStimulus>("YesNo")));

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using BGC.Audio;
@@ -9,12 +8,11 @@ using Stimuli.DichoticSentences;
 using Stimuli.DigitSequence;
 using Stimuli.Exceptions;
 using Stimuli.GapDetection;
-using Stimuli.SpatialRelease;
 using Xunit;
 
 /// <summary>
 /// Stimuli built through StimulusCollectionRenderer on module files written to a temporary data
-/// folder: a distinct tone per digit and per sentence; no CRM talker is present.
+/// folder: a distinct tone per digit and per sentence.
 /// </summary>
 public class StimuliTests
 {
@@ -42,17 +40,14 @@ public class StimuliTests
     [Fact]
     public void MissingModuleFileRaisesCompositionException()
     {
-        string talkers = TestModules.Dir(typeof(SpatialReleaseLibrary));
-        if (Directory.Exists(talkers))
-        {
-            Directory.Delete(talkers, true);
-        }
-        var (collection, _) = Collection<SpatialReleaseStimulus>();
+        DigitSequenceLibrary.DeleteAssets();
+        var (collection, _) = Collection<DigitSequenceStimulus>();
         var renderer = new StimulusCollectionRenderer(collection, 1);
 
         renderer.SeriesBuildMethod(true, 0);
 
         Assert.IsType<StimulusCompositionException>(Assert.Single(renderer.cachedExceptions));
+        TestModules.WriteDigitsAndSentences();
     }
 
     [Fact]

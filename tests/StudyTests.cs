@@ -140,6 +140,9 @@ public class StudyTests
     [Fact]
     public void DownloadRequirementsFetchesEveryStageThenStartsTheSession()
     {
+        // As after a failed attempt: the module folders are gone.
+        DigitSequenceLibrary.DeleteAssets();
+        DichoticSentencesLibrary.DeleteAssets();
         CreateUser("Cy", "DEMO");
         Assert.Contains("download 292 MB", WaitFor("Download required"));
         Player.Execute("click primaryButton");

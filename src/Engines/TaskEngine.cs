@@ -227,6 +227,7 @@ public abstract class TaskEngine : EngineScreen
         // A response during playback stops the sound and the rest of the presentation.
         clipPlayer.Stop(false);
         CancelScheduled();
+        waitingForSounds = false;
 
         trialValues["Trial"] = trialNumber;
         trialValues["ResponseTime"] = Time.time - responseStartTime;

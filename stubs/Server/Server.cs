@@ -98,12 +98,13 @@ public static class StudyServer
         switch (uri.IsLoopback ? "study.example" : uri.Host, method, path)
         {
             case ("study.example", "GET", "/version"):
-                return Json(new JsonObject { ["accepted"] = true });
+                // Accepted from the lowest accepted version, held in the data folder, up.
+                return Json(new JsonObject { ["accepted"] = Version.TryParse(Query(uri)["version"], out Version version)
+                    && version >= Version.Parse(File.ReadAllText(Path.Combine(data, "MinimumVersion.txt"))) });
             case ("study.example", "POST", "/users"):
                 return Json(CreateUser(JsonNode.Parse(body)));
             case ("study.example", "PUT", "/logs"):
-                var query = uri.Query.TrimStart('?').Split('&').Select(x => x.Split('=', 2))
-                    .ToDictionary(x => x[0], x => Path.GetFileName(Uri.UnescapeDataString(x[1])));
+                var query = Query(uri);
                 string folder = Path.Combine(storage, query["organization"], query["study"], query["user"]);
                 Directory.CreateDirectory(folder);
                 File.WriteAllBytes(Path.Combine(folder, query["file"]), body);
@@ -126,6 +127,9 @@ public static class StudyServer
                 throw new ArgumentException($"{uri.Host} is not served: nothing goes outside this machine");
         }
     }
+
+    static System.Collections.Generic.Dictionary<string, string> Query(Uri uri) => uri.Query.TrimStart('?').Split('&')
+        .Select(x => x.Split('=', 2)).ToDictionary(x => x[0], x => Path.GetFileName(Uri.UnescapeDataString(x[1])));
 
     static byte[] Json(JsonNode node) => Encoding.UTF8.GetBytes(node.ToJsonString());
 

@@ -81,6 +81,7 @@ namespace Stimuli.DichoticSentences
         public static void DownloadDichoticSentences(Action<object, AsyncCompletedEventArgs> callback)
         {
             _downloadsInProgress++;
+            Directory.CreateDirectory(moduleDir);
             string outPath = Path.Combine(moduleDir, "DSI.zip");
             if(File.Exists(outPath))
             {
@@ -107,15 +108,7 @@ namespace Stimuli.DichoticSentences
 
         private static IBGCStream GetPreparedData(int sentenceIndex)
         {
-            string path = Path.Combine(moduleDir, string.Format("DSI_{0}.wav", sentenceIndex+1));
-            if (!File.Exists(path))
-            {
-                throw new StimulusCompositionException(
-                    $"Tried to load nonexistant Dichotic Sentence stimulus: {sentenceIndex}",
-                    "DichoticSentencesLibrary");
-            }
-
-            WaveEncoding.LoadBGCStream(path,out IBGCStream stimulus);
+            WaveEncoding.LoadBGCStream(Path.Combine(moduleDir, string.Format("DSI_{0}.wav", sentenceIndex+1)),out IBGCStream stimulus);
             return stimulus.StandardizeRMS(0.0078125)
                 .Window(Function.Sine, (int)(WINDOW_DURATION * stimulus.SamplingRate))
                 .Center(MONO_SILENT_SAMPLES, MONO_SILENT_SAMPLES);

@@ -80,6 +80,7 @@ namespace Stimuli.DigitSequence
         public static void DownloadDigits(Action<object, AsyncCompletedEventArgs> callback)
         {
             downloadsInProgress = true;
+            Directory.CreateDirectory(moduleDir);
             string outPath = Path.Combine(moduleDir, "Digits.zip");
             if (File.Exists(outPath))
             {

@@ -103,7 +103,7 @@ namespace BGC.Audio.Visualization
 
     /// <summary>
     /// A spectrogram of one channel: spectralValues[time, frequency bin] in dB relative to its
-    /// highest value (so the peak is 0).
+    /// highest value (so the peak is 0); a silent channel stays at the power floor.
     /// </summary>
     public class SpectralDecomp
     {
@@ -141,6 +141,12 @@ namespace BGC.Audio.Visualization
                     spectralValues[column, bin] = level;
                     max = Math.Max(max, level);
                 }
+            }
+
+            // A silent channel, all at the power floor, stays there rather than becoming its own 0 dB peak.
+            if (max <= 10 * Math.Log10(BGC.Audio.PowerSpectralDensity.PowerFloor))
+            {
+                return;
             }
 
             for (int column = 0; column < timePoints; column++)
