@@ -52,7 +52,7 @@ public class AlgorithmTests
         }
 
         ((IControlSource)algorithm).PopulateScriptContext(context);
-        return (counts, Convert.ToDouble(context.GetExistingValue(context.Keys.Single())));
+        return (counts, Convert.ToDouble(context.GetExistingValue(count.OutputName)));
     }
 
     private static int Reversals(List<int> counts)
@@ -206,12 +206,13 @@ public class AlgorithmTests
     [Fact]
     public void ScriptLackingARequiredFunctionIsRefused()
     {
-        var error = Assert.Throws<ScriptParsingException>(() => ScriptParser.LexAndParseScript(
-            "void Initialize() { }\nvoid NextTrial() { }",
-            new FunctionSignature("Initialize", typeof(void)),
-            new FunctionSignature("GetFilepath", typeof(string), new VariableData("target", typeof(bool)))));
+        (AssessmentInfo assessment, _) = DigitAssessment(new ScriptedAlgorithm
+        {
+            Script = "int Initialize(double stepFraction) { return 0; }\nbool IsDone() { return true; }\ndouble GetOutputStepValue() { return 0; }"
+        });
+        var error = Assert.Throws<ScriptParsingException>(() => assessment.InitializeScripts(new GlobalRuntimeContext()));
 
-        Assert.Equal("Script is missing required function: string GetFilepath(bool target)", error.Message);
+        Assert.Equal("Script is missing required function: int SubmitTrialResult(bool correct)", error.Message);
     }
 
     [Fact]
@@ -237,7 +238,7 @@ public class AlgorithmTests
 
         Assert.True(fixedCollection.IsDone());
         ((IControlSource)dial).PopulateScriptContext(context);
-        Assert.Equal(3 + 4.0, Convert.ToDouble(context.GetExistingValue(context.Keys.Single())));
+        Assert.Equal(3 + 4.0, Convert.ToDouble(context.GetExistingValue(count.OutputName)));
 
         var expanding = new ExpandingCollectionAlgorithm { MinResponses = 2, MaxResponses = 5, Tolerance = 1 };
         expanding.Initialize();

@@ -102,7 +102,7 @@ public class EnginesTests
         Player.Execute("click digitSequenceEngine/submitButton");
         Assert.False(finished);
         var renderer = (StimulusCollectionRenderer)typeof(TaskEngine).GetField("stimCollection", BindingFlags.NonPublic | BindingFlags.Instance)
-            .GetValue(menuManager.GetComponentInChildren<DigitSequenceEngine>(true));
+            .GetValue(menuManager.gameObject.GetComponentInChildren<DigitSequenceEngine>(true));
         string heard = string.Concat(renderer.GetDigitSequenceRenderer().GetSequence());
         Player.Execute($"type digitSequenceEngine/digitInput {heard}");
         Answer("digitSequenceEngine/submitButton");
@@ -181,7 +181,7 @@ public class EnginesTests
         finished = false;
         RunStage(new LocalAssessmentStageInfo(Assessment<REABXTask, GapDetectionStimulus>("Swipe")));
         // The default target direction is right: right and left are the two swipes.
-        Assert.False(Control<Button>("_REABXTaskEngine/swipeUpButton").gameObject.activeSelf);
+        Assert.False(Control<Button>("_REABXTaskEngine/swipeUpButton").gameObject.activeInHierarchy);
         Answer("_REABXTaskEngine/swipeRightButton");
         Assert.Contains("\"Swipe\":\"Right\"", Log("Swipe"));
     }

@@ -39,7 +39,8 @@ public class ParamsTests
         Assert.True(assessment.TestingFeatures.GetDisplayFeedback());
         Assert.IsType<FixedDigitCount>(((DigitSequenceStimulus)assessment.StimulusCollection.Stimuli[0]).DigitCount);
         Assert.Equal((50.0, -20.0, 90.0), (level.BaseValue, level.Min, level.Max));
-        Assert.Equal(new[] { 1, 2, 3 }, new RandomSwipeDirection().GetChoices("GenerationFrequency").Select(x => x.Value));
+        var swipe = new RandomSwipeDirection();
+        Assert.Equal(new[] { false, true, true, true }, new[] { 0, 1, 2, 3 }.Select(x => swipe.SetFieldValue("GenerationFrequency", x)));
         Assert.False(task.SetFieldValue("Style", 7));
     }
 

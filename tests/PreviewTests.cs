@@ -34,9 +34,9 @@ public class PreviewTests
     private bool Interactable(string button) => menuManager.transform.Find("visualizationPanelUI/" + button).GetComponent<Button>().interactable;
 
     /// <summary>The standard built too: the panel waits only for the interval shown, but saves both.</summary>
-    private bool StandardBuilt() => !menuManager.transform.Find("visualizationPanelUI/intervalDropdown").gameObject.activeSelf
+    private bool StandardBuilt() => !menuManager.transform.Find("visualizationPanelUI/intervalDropdown").gameObject.activeInHierarchy
         || ((StimulusCollectionRenderer)typeof(VisualizationPanelUI).GetField("stimCollection", BindingFlags.NonPublic | BindingFlags.Instance)
-            .GetValue(menuManager.GetComponentInChildren<VisualizationPanelUI>())).SoundReady(1);
+            .GetValue(menuManager.gameObject.GetComponentInChildren<VisualizationPanelUI>())).SoundReady(1);
 
     private void Open(AssessmentInfo assessment)
     {
@@ -76,7 +76,7 @@ public class PreviewTests
         Assert.Contains("CustomImportStimulus", File.ReadAllText(Path.Combine(folder, "Import.json")));
 
         Player.Execute("click closeButton");
-        Assert.True(menuManager.transform.Find("assessmentSettingsUI").gameObject.activeSelf);
+        Assert.True(menuManager.transform.Find("assessmentSettingsUI").gameObject.activeInHierarchy);
     }
 
     [Fact]

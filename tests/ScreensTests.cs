@@ -17,7 +17,7 @@ public class ScreensTests
         PlayerData.LogIn("Tester");
     }
 
-    private bool Shown(string panel) => menuManager.transform.Find(panel).gameObject.activeSelf;
+    private bool Shown(string panel) => menuManager.transform.Find(panel).gameObject.activeInHierarchy;
 
     [Fact]
     public void WindowStackShowsAndHidesPanels()

@@ -62,7 +62,7 @@ public class StudyTests
         }
         WaitFor("continueButton");
         Player.Execute("click continueButton");
-        login = menuManager.GetComponentInChildren<RALNOFENScienceUserIDMenu>(true);
+        login = menuManager.gameObject.GetComponentInChildren<RALNOFENScienceUserIDMenu>(true);
     }
 
     private static string WaitFor(string text, double seconds = 60)

@@ -14,7 +14,6 @@ using UnityEngine.UI;
 public abstract class EngineScreen : ModePanel
 {
     [Header("Engine References")]
-    [SerializeField] protected MenuManager menuManager = null;
     [SerializeField] protected Study.BatteryRunner batteryRunner = null;
 
     private readonly List<(float time, Action action)> scheduled = new List<(float time, Action action)>();

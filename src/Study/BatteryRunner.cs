@@ -31,8 +31,6 @@ namespace Study
         /// <summary>The running session's script context, made when first asked for.</summary>
         public GlobalRuntimeContext SessionContext => sessionContext ??= new GlobalRuntimeContext();
 
-        public MenuManager MenuManager => menuManager;
-
         private void Awake()
         {
             Instance = this;

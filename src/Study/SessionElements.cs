@@ -10,8 +10,6 @@ namespace Study
     {
         public string batteryName;
 
-        public SessionElementType ElementType => SessionElementType.Battery;
-
         public override void Deserialize(JsonObject data)
         {
             batteryName = data["BatteryName"].AsString;
@@ -29,8 +27,6 @@ namespace Study
     {
         public string title;
         public string message;
-
-        public SessionElementType ElementType => SessionElementType.Message;
 
         public override void Deserialize(JsonObject data)
         {
@@ -55,8 +51,6 @@ namespace Study
     {
         public string script;
 
-        public SessionElementType ElementType => SessionElementType.Script;
-
         public override void Deserialize(JsonObject data)
         {
             script = data["Script"].AsString ?? "";
@@ -77,8 +71,6 @@ namespace Study
     {
         public string message;
 
-        public SessionElementType ElementType => SessionElementType.End;
-
         public override void Deserialize(JsonObject data)
         {
             message = data["Message"].AsString ?? "";
@@ -97,8 +89,6 @@ namespace Study
     public class ScriptedEndSessionElement : SessionElement
     {
         public string script;
-
-        public SessionElementType ElementType => SessionElementType.ScriptedEnd;
 
         public override void Deserialize(JsonObject data)
         {

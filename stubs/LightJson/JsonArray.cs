@@ -13,20 +13,6 @@ namespace LightJson
             items = new List<JsonValue>();
         }
 
-        public JsonArray(params JsonValue[] values)
-        {
-            items = new List<JsonValue>(values);
-        }
-
-        public int Count => items.Count;
-
-        /// <summary>The item at the index, JsonValue.Null when out of range.</summary>
-        public JsonValue this[int index]
-        {
-            get => (index >= 0 && index < items.Count) ? items[index] : JsonValue.Null;
-            set => items[index] = value;
-        }
-
         public JsonArray Add(JsonValue value)
         {
             items.Add(value);

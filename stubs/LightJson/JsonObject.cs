@@ -32,12 +32,6 @@ namespace LightJson
             return this;
         }
 
-        public bool Remove(string key)
-        {
-            keys.Remove(key);
-            return values.Remove(key);
-        }
-
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
         public IEnumerator<KeyValuePair<string, JsonValue>> GetEnumerator()

@@ -46,11 +46,7 @@ namespace LightJson
             : this(value == null ? JsonValueType.Null : JsonValueType.Array, 0, value) { }
 
         public bool IsNull => Type == JsonValueType.Null;
-        public bool IsBoolean => Type == JsonValueType.Boolean;
-        public bool IsNumber => Type == JsonValueType.Number;
-        public bool IsString => Type == JsonValueType.String;
         public bool IsJsonObject => Type == JsonValueType.Object;
-        public bool IsJsonArray => Type == JsonValueType.Array;
 
         public bool AsBoolean => Type switch
         {
@@ -85,9 +81,6 @@ namespace LightJson
         /// <summary>The object's value for the key, or Null when this is no object.</summary>
         public JsonValue this[string key] => AsJsonObject?[key] ?? Null;
 
-        /// <summary>The array's item at the index, or Null when this is no array.</summary>
-        public JsonValue this[int index] => AsJsonArray?[index] ?? Null;
-
         public static implicit operator JsonValue(bool value) => new JsonValue(value);
         public static implicit operator JsonValue(int value) => new JsonValue(value);
         public static implicit operator JsonValue(double value) => new JsonValue(value);
@@ -95,13 +88,8 @@ namespace LightJson
         public static implicit operator JsonValue(JsonObject value) => new JsonValue(value);
         public static implicit operator JsonValue(JsonArray value) => new JsonValue(value);
 
-        public static implicit operator bool(JsonValue value) => value.AsBoolean;
-        public static implicit operator int(JsonValue value) => value.AsInteger;
-        public static implicit operator float(JsonValue value) => (float)value.AsNumber;
-        public static implicit operator double(JsonValue value) => value.AsNumber;
         public static implicit operator string(JsonValue value) => value.AsString;
         public static implicit operator JsonObject(JsonValue value) => value.AsJsonObject;
-        public static implicit operator JsonArray(JsonValue value) => value.AsJsonArray;
 
         public override string ToString() => ToString(false);
 

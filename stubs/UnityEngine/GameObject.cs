@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public bool activeSelf => m_Active;
 
         public bool activeInHierarchy =>
             !m_Destroyed && m_Active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
@@ -86,8 +85,6 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public int childCount => m_Children.Count;
-
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -117,8 +114,6 @@ namespace UnityEngine
             }
             Lifecycle.SyncTree(m_GameObject);
         }
-
-        public Transform GetChild(int index) => m_Children[index];
 
         /// <summary>Finds a child by name, or a descendant by a path such as "a/b".</summary>
         public Transform Find(string n)

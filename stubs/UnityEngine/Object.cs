@@ -56,8 +56,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
     }
 

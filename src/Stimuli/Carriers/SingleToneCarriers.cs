@@ -31,8 +31,6 @@ namespace Stimuli
     [DoubleFieldDisplay(nameof(Value), "Frequency", 1000.0, 0, 100000, "Hz")]
     public class FixedSingleToneCarrierDistribution : SimpleValueStore<double>, ICarrierDistribution
     {
-        public ComplexCarrierTone GetCarrierTone(bool target) => new ComplexCarrierTone(Value);
-
         IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target)
         {
             yield return new ComplexCarrierTone(Value);

@@ -39,8 +39,6 @@ namespace Stimuli
 
     public interface IPropertyGroup
     {
-        string GetGroupPath();
-        string GetSelectionTitle();
         void InitiatePhase(GenerationPhase phase);
     }
 
@@ -131,8 +129,6 @@ namespace Stimuli
             Info.fields.FirstOrDefault(x => x.FieldName == key && !(x is FieldMirrorDisplayAttribute))
             ?? Info.fields.FirstOrDefault(x => x.FieldName == key);
 
-        public object GetFieldValue(string key) => Info.values.FirstOrDefault(x => x.key == key).property?.GetValue(this);
-
         /// <summary>
         /// Stores the value in the field of that key; returns false, leaving the field unchanged,
         /// when there is no such field or its attribute does not allow the value.
@@ -155,9 +151,6 @@ namespace Stimuli
             property.SetValue(this, converted);
             return true;
         }
-
-        /// <summary>Allowed choices of the dropdown field of that key.</summary>
-        public List<ValueNamePair> GetChoices(string key) => (GetInputField(key) as EnumDropdownDisplayAttribute)?.GetChoices(GetType());
 
         /// <summary>The script variable bound to the field of that key, or null.</summary>
         public string GetFieldKey(string key) => (string)Info.keys.FirstOrDefault(x => x.key == key).property?.GetValue(this);
@@ -447,13 +440,6 @@ namespace Stimuli
             new ValueNamePair((int)AudioChannel.Left, AudioChannel.Left.ToPresentationName()),
             new ValueNamePair((int)AudioChannel.Right, AudioChannel.Right.ToPresentationName()),
             new ValueNamePair((int)AudioChannel.Both, AudioChannel.Both.ToPresentationName())
-        };
-
-        public static List<ValueNamePair> AudioChannelLRBPresentationNames() => new List<ValueNamePair>
-        {
-            new ValueNamePair((int)AudioChannel.Left, "Left"),
-            new ValueNamePair((int)AudioChannel.Right, "Right"),
-            new ValueNamePair((int)AudioChannel.Both, "Both")
         };
 
         #endregion

@@ -73,7 +73,6 @@ namespace Stimuli.Synthesized
 
         public override void Reset() => position = 0;
 
-        public override void Seek(int position) => this.position = position;
 
         /// <summary>
         /// Components at distinct frequencies add in power.

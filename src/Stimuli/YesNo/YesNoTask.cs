@@ -13,7 +13,6 @@ namespace Stimuli.YesNo
     {
         double FeedbackDuration { get; }
         double InterTrialInterval { get; }
-        IBinaryOutcomeAlgorithm GetAlgorithm();
     }
 
     /// <summary>
@@ -47,8 +46,5 @@ namespace Stimuli.YesNo
 
         double IYesNoTask.InterTrialInterval
             => IntertrialInterval.GetDuration();
-
-        IBinaryOutcomeAlgorithm IYesNoTask.GetAlgorithm()
-            => Algorithm;
     }
 }

@@ -66,7 +66,6 @@ namespace BGC.Audio.Filters
         }
 
         public override void Reset() => streams.ForEach(x => x.Reset());
-        public override void Seek(int position) => streams.ForEach(x => x.Seek(position));
 
         public override IEnumerable<double> GetChannelRMS()
         {
@@ -131,20 +130,6 @@ namespace BGC.Audio.Filters
             streams.ForEach(x => x.Reset());
             current = 0;
         }
-
-        public override void Seek(int position)
-        {
-            Reset();
-            for (current = 0; current < streams.Count && position >= streams[current].ChannelSamples; current++)
-            {
-                position -= streams[current].ChannelSamples;
-            }
-
-            if (current < streams.Count)
-            {
-                streams[current].Seek(position);
-            }
-        }
     }
 
     /// <summary>Interleaves mono streams into one stream with a channel per input.</summary>
@@ -185,7 +170,6 @@ namespace BGC.Audio.Filters
         }
 
         public override void Reset() => Array.ForEach(streams, x => x.Reset());
-        public override void Seek(int position) => Array.ForEach(streams, x => x.Seek(position));
         public override IEnumerable<double> GetChannelRMS() => streams.Select(x => x.GetChannelRMS().First()).ToArray();
     }
 
@@ -230,12 +214,6 @@ namespace BGC.Audio.Filters
             position = 0;
         }
 
-        public override void Seek(int position)
-        {
-            stream.Seek(position);
-            this.position = position;
-        }
-
         public override IEnumerable<double> GetChannelRMS() => rms?.Invoke() ?? base.GetChannelRMS();
     }
 
@@ -278,7 +256,6 @@ namespace BGC.Audio.Filters
         }
 
         public override void Reset() => stream.Reset();
-        public override void Seek(int position) => stream.Seek(position);
 
         public override IEnumerable<double> GetChannelRMS()
         {

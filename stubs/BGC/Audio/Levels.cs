@@ -111,7 +111,6 @@ namespace BGC.Audio
         }
 
         public override void Reset() => position = 0;
-        public override void Seek(int position) => this.position = period > 0 ? position % period : 0;
 
         public override IEnumerable<double> GetChannelRMS()
         {

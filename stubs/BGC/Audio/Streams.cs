@@ -20,8 +20,6 @@ namespace BGC.Audio
         /// <summary>Reads up to count interleaved samples; returns how many were read (0 at the end).</summary>
         int Read(float[] data, int offset, int count);
         void Reset();
-        /// <summary>Moves to the given position, in samples per channel.</summary>
-        void Seek(int position);
         IEnumerable<double> GetChannelRMS();
     }
 
@@ -109,7 +107,6 @@ namespace BGC.Audio
 
         public abstract int Read(float[] data, int offset, int count);
         public abstract void Reset();
-        public abstract void Seek(int position);
         public virtual IEnumerable<double> GetChannelRMS() => this.CalculateRMS();
     }
 
@@ -144,7 +141,6 @@ namespace BGC.Audio
         }
 
         public override void Reset() => position = 0;
-        public override void Seek(int position) => this.position = Math.Max(0, Math.Min(Samples.Length, position * channels));
 
         public override IEnumerable<double> GetChannelRMS()
         {

@@ -29,7 +29,6 @@ namespace BGC.Audio.Synthesis
         }
 
         public override void Reset() => position = 0;
-        public override void Seek(int position) => this.position = Math.Max(0, Math.Min(channelSamples, position));
         public override IEnumerable<double> GetChannelRMS() => new double[channels];
     }
 
@@ -57,7 +56,6 @@ namespace BGC.Audio.Synthesis
         }
 
         public override void Reset() { }
-        public override void Seek(int position) { }
         public override IEnumerable<double> GetChannelRMS() => new[] { 1.0 / Math.Sqrt(3.0) };
     }
 

@@ -25,10 +25,6 @@ namespace BGC.Mathematics
         /// <summary>The real part of this number rotated by angle: Re(this * e^(i*angle)).</summary>
         public double RealRotation(double angle) => Real * Math.Cos(angle) - Imaginary * Math.Sin(angle);
 
-        public static Complex64 operator +(Complex64 a, Complex64 b) => new Complex64(a.Real + b.Real, a.Imaginary + b.Imaginary);
-        public static Complex64 operator -(Complex64 a, Complex64 b) => new Complex64(a.Real - b.Real, a.Imaginary - b.Imaginary);
-        public static Complex64 operator *(Complex64 a, Complex64 b) =>
-            new Complex64(a.Real * b.Real - a.Imaginary * b.Imaginary, a.Real * b.Imaginary + a.Imaginary * b.Real);
         public static Complex64 operator *(Complex64 a, double b) => new Complex64(a.Real * b, a.Imaginary * b);
         public static implicit operator Complex64(double real) => new Complex64(real, 0);
     }
@@ -142,8 +138,6 @@ namespace BGC.Mathematics
         });
 
         public static int Next() => random.Value.Next();
-        public static int Next(int maxValue) => random.Value.Next(maxValue);
         public static int Next(int minValue, int maxValue) => random.Value.Next(minValue, maxValue);
-        public static double NextDouble() => random.Value.NextDouble();
     }
 }

@@ -13,11 +13,7 @@ namespace BGC.Scripting
         private readonly Dictionary<string, VariableData> types = new Dictionary<string, VariableData>();
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public IEnumerable<string> Keys => values.Keys;
-
         public bool VariableExists(string key) => values.ContainsKey(key);
-
-        public Type GetVariableType(string key) => types[key].valueType;
 
         /// <summary>Adds or replaces the variable with the given type and value.</summary>
         public void DeclareVariable(string key, Type valueType, object value)
@@ -49,12 +45,6 @@ namespace BGC.Scripting
             }
 
             values[key] = Coerce(key, data.valueType, value);
-        }
-
-        public void Clear()
-        {
-            types.Clear();
-            values.Clear();
         }
 
         private static object Coerce(string key, Type valueType, object value)
