@@ -715,8 +715,8 @@ public class RALNOFENScienceUserIDMenu : ModePanel
     }
 
     /// <summary>
-    /// Returns true for every status except through the recursive branch. The error statuses show a
-    /// dialog but still let loading continue.
+    /// Returns true when the protocol is loaded (Normal or Finished, after moving past exhausted
+    /// sessions). The error statuses show a dialog and return false, so loading stops.
     /// </summary>
     public bool PrepareProtocol(string userName)
     {
@@ -742,7 +742,7 @@ public class RALNOFENScienceUserIDMenu : ModePanel
                     $"Failed to load or locate protocol set \"{RALNOFENScience.ProtocolSet}\".\n\n" +
                     $"Change to valid value, like \"DefaultSet\", before proceeding."
                 );
-                return true;
+                return false;
 
             case ProtocolStatus.InvalidProtocol:
                 Debug.LogError("Invalid Protocol");
@@ -754,7 +754,7 @@ public class RALNOFENScienceUserIDMenu : ModePanel
                     $"Invalid protocolKey \"{RALNOFENScience.ProtocolKey}\".\n\n" +
                     $"Change to a valid value before proceeding."
                 );
-                return true;
+                return false;
 
             // Moves to element 0 of the next session and tries again. Each exhausted session adds
             // one level of recursion.
@@ -770,7 +770,7 @@ public class RALNOFENScienceUserIDMenu : ModePanel
                     ModalDialog.Mode.Dismissable,
                     "Load user error",
                     $"There was an error - unable to Initiate Study.  Error code: {protocolStatus}");
-                return true;
+                return false;
         }
     }
 

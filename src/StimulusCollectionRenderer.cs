@@ -257,8 +257,12 @@ public partial class StimulusCollectionRenderer
         catch (Exception e)
         {
             // On a pool thread an unhandled exception would end the process, so it is kept here
-            // and the slot is still flagged ready so that waiters are not blocked forever.
-            cachedExceptions.Enqueue(e);
+            // and the slot is still flagged ready so that waiters are not blocked forever. Builds
+            // run on several pool threads, so the queue is locked as its readers lock it.
+            lock (cachedExceptions)
+            {
+                cachedExceptions.Enqueue(e);
+            }
         }
 
         // Only the ready flag is written under the lock; stimuli[index] is written in BuildBuffer

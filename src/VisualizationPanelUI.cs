@@ -364,7 +364,7 @@ public class VisualizationPanelUI : ModePanel {
         string directory = Path.Combine(DataManagement.PathForDataDirectory("Stimuli"), $"{assessmentName}_{dateTimeString}");
         Directory.CreateDirectory(directory);
 
-        // Grid tasks save only the target sound at index 0.
+        // Tasks that build only the target (grid, sentences, dial, digits) save it alone, at index 0.
         if (assessment.TaskConfiguration is ICRMGridTask || !fullStimulusSet)
         {
             // NextAvailableFilePath keeps repeated saves in the same folder from overwriting

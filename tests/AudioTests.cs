@@ -11,6 +11,7 @@ using Stimuli.Custom;
 using Stimuli.DichoticSentences;
 using Stimuli.DigitSequence;
 using Stimuli.Exceptions;
+using Stimuli.PreBuiltNoise;
 using UnityEngine;
 using Xunit;
 
@@ -114,6 +115,16 @@ public class AudioTests
                 Assert.True(coloured > 50, $"{plotType} {channel}: {coloured} coloured pixels");
             }
         }
+    }
+
+    [Fact]
+    public void ContinuousNoisePlaysFromItsFirstCall()
+    {
+        MenuManager menuManager = TestModules.NewScene("noise");
+        TestModules.WriteTone(Path.Combine(TestModules.Dir(typeof(PreBuiltNoiseLibrary)), "TEN noise HDA-200.wav"), 500);
+        ContinuousClipPlayer.Play(0);
+        Assert.True(menuManager.gameObject.GetComponentInChildren<ContinuousClipPlayer>(true).GetComponent<BGCClipPlayer>().IsPlaying);
+        ContinuousClipPlayer.Clear();
     }
 
     [Fact]

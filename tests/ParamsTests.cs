@@ -45,6 +45,23 @@ public class ParamsTests
     }
 
     [Fact]
+    public void RovingSettingsKeepToTheirRanges()
+    {
+        // Digit counts rove evenly over their bounds, 2 to 4.
+        var count = new RovingDigitCount { GenerationFrequency = GenerationPhase.Instance };
+        var random = new Random(3);
+        count.InitializeRandomizer(() => random);
+        var counts = Enumerable.Range(0, 3000).Select(_ => ((IDigitCount)count).GetDigitCount()).GroupBy(x => x).ToDictionary(x => x.Key, x => x.Count());
+        Assert.Equal(new[] { 2, 3, 4 }, counts.Keys.OrderBy(x => x));
+        Assert.All(counts.Values, n => Assert.InRange(n, 800, 1200));
+
+        // A saved radial factor of a roving gap depth is read back.
+        var depth = new Stimuli.GapDetection.RovingLinearGapDepth();
+        depth.ReadValues(JsonReader.Parse("{\"RovingRadialFactor\": 3}").AsJsonObject);
+        Assert.Equal(3.0, depth.RovingRadialFactor);
+    }
+
+    [Fact]
     public void AssessmentsSerializeReadBackAndClone()
     {
         AssessmentInfo assessment = DigitsAtControlledLevel();

@@ -92,6 +92,13 @@ public class StudyTests
         Assert.DoesNotContain("Ann", PlayerData.GetUserNames());
         Player.Execute("click primaryButton");
 
+        // A study whose protocol key is not in its protocol set: the creation stops with an error.
+        File.WriteAllText(Path.Combine(serverData, "Studies", "BAD.json"),
+            File.ReadAllText(Path.Combine(serverData, "Studies", "DEMO.json")).Replace("\"ProtocolKey\": \"Demo\"", "\"ProtocolKey\": \"Nope\""));
+        CreateUser("Eve", "BAD");
+        WaitFor("Unable to load protocol for user Eve", 10);
+        Player.Execute("click primaryButton");
+
         CreateUser("Ann", "demo");
         Assert.Contains("MB of stimuli", WaitFor("Download required"));
         Assert.Equal("Ann", RALNOFENScience.ProtocolSet);
@@ -118,12 +125,12 @@ public class StudyTests
             JsonReader.Parse(File.ReadAllText(Path.Combine(serverData, "Studies", "DEMO.json")))["protocol"].AsJsonObject.ToString(false));
 
         RALNOFENScience.ProtocolSet = "Missing";
-        Assert.True(login.PrepareProtocol("Bob"));
+        Assert.False(login.PrepareProtocol("Bob"));
         Assert.Contains("Failed to load or locate protocol set", Player.Execute("show"));
 
         RALNOFENScience.ProtocolSet = "Demo";
         RALNOFENScience.ProtocolKey = "Other";
-        Assert.True(login.PrepareProtocol("Bob"));
+        Assert.False(login.PrepareProtocol("Bob"));
         Assert.Contains("Invalid protocolKey", Player.Execute("show"));
 
         RALNOFENScience.ProtocolKey = "Demo";

@@ -640,6 +640,8 @@ namespace AddSpecial
             {
                 choices.Add(value + " (Invalid)");
                 currentIndex = choices.Count - 1;
+                if (dropdown != null)
+                    dropdown.AddOptions(new List<string> { choices[currentIndex] });
             }
 
             if (dropdown != null)

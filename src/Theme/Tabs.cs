@@ -74,7 +74,7 @@ namespace Theme
           break;
       }
 
-      return EnabledButtonColor;
+      return EnabledTextColor;
     }
   }
 }

@@ -92,6 +92,7 @@ namespace Stimuli.DichoticSentences
 
             webClient.DownloadFileCompleted += callback.Invoke;
             webClient.DownloadFileCompleted += DownloadFinishedCallback;
+            webClient.DownloadFileCompleted += (s, e) => webClient.Dispose();
             webClient.DownloadFileAsync(new Uri(BASE_ADDRESS + "/DSI.zip"), outPath);
         }
 

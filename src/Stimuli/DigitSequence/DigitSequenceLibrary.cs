@@ -91,6 +91,7 @@ namespace Stimuli.DigitSequence
 
             webClient.DownloadFileCompleted += callback.Invoke;
             webClient.DownloadFileCompleted += DownloadFinishedCallback;
+            webClient.DownloadFileCompleted += (s, e) => webClient.Dispose();
             webClient.DownloadFileAsync(new Uri(BASE_ADDRESS + "/Digits.zip"), outPath);
         }
 

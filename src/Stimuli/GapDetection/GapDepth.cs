@@ -62,7 +62,7 @@ namespace Stimuli.GapDetection {
 	[InputFields.DoubleFieldDisplay("UpperBound", "Gap Depth Upper Bound", 0.875, 0, 1)]
 	[InputFields.DoubleFieldDisplay("CentralValue", "Gap Depth Central Value", 0.5, 0, 1)]
 	[InputFields.DoubleFieldDisplay("RovingRadius", "Gap Depth Roving Radius", 0.125, 0, 1)]
-	[InputFields.DoubleFieldDisplay("RovingRadialFactor", "Gap Depth Roving Radial Factor", 2, 1, 1)]
+	[InputFields.DoubleFieldDisplay("RovingRadialFactor", "Gap Depth Roving Radial Factor", 2, 1, 100000)]
 	public class RovingLinearGapDepth : RandomizingDoubleProperty, IGapDepth {
 		/// <summary>
 		/// Uses the current randomized value whether or not this is the target interval, so target
@@ -77,7 +77,7 @@ namespace Stimuli.GapDetection {
 	[InputFields.DoubleFieldDisplay("UpperBound", "Gap Depth Upper Bound", 30, 0, 140, "dB")]
 	[InputFields.DoubleFieldDisplay("CentralValue", "Gap Depth Central Value", 20, 0, 140, "dB")]
 	[InputFields.DoubleFieldDisplay("RovingRadius", "Gap Depth Roving Radius", 10, 0, 140, "dB")]
-	[InputFields.DoubleFieldDisplay("RovingRadialFactor", "Gap Depth Roving Radial Factor", 2, 1, 1, "dB")]
+	[InputFields.DoubleFieldDisplay("RovingRadialFactor", "Gap Depth Roving Radial Factor", 2, 1, 100000, "dB")]
 	public class RovingExponentialGapDepth : RandomizingDoubleProperty, IGapDepth {
 		/// <summary>
 		/// Roving dB drop converted to gain like the fixed form. The draw is the same for target

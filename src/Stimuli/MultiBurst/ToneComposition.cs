@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using static Stimuli.MultiBurst.ToneDistribution;
 using static Stimuli.UI.InputFields;
+using Random = System.Random;
 
 namespace Stimuli.MultiBurst {
 	[PropertyChoiceTitle("", "Default"), EnumDropdownDisplay("ToneDistribution", "Tone Distribution", (int)Exponential, "GetToneDistributionChoices"), IntFieldDisplay("DiscreteToneCount", "Discrete Tone Count", 200, 1, 100000, "tones"), DoubleFieldDisplay("LowerBound", "Frequency Lower Bound", 180, 0, 100000, "Hz"), DoubleFieldDisplay("UpperBound", "Frequency Upper Bound", 8000, 0, 100000, "Hz")]
@@ -23,8 +24,8 @@ namespace Stimuli.MultiBurst {
 		double IToneComposition.GetFrequencyUpperBound() => UpperBound;
 
 		/// <summary>
-		/// Index 0 gives LowerBound and index DiscreteToneCount - 1 gives UpperBound. Unknown
-		/// distributions log an error and return a default tone.
+		/// Index 0 gives LowerBound and index DiscreteToneCount - 1 gives UpperBound (a single tone
+		/// is LowerBound). Unknown distributions log an error and return a default tone.
 		/// </summary>
 		ComplexCarrierTone IToneComposition.GetTone(int index) {
 			double frequency;
@@ -32,14 +33,14 @@ namespace Stimuli.MultiBurst {
 				case Linear:
 					// Even spacing. With 180 to 8000 Hz and 200 tones, the step is 7820 / 199 ≈
 					// 39.3 Hz, so index 1 ≈ 219.3 Hz.
-					frequency = LowerBound + (index * (UpperBound - LowerBound)) / (DiscreteToneCount - 1);
+					frequency = LowerBound + (index * (UpperBound - LowerBound)) / Math.Max(1, DiscreteToneCount - 1);
 					break;
 
 				case Exponential:
 					// Constant frequency ratio between neighbours. With 180 to 8000 Hz and 200
 					// tones, index 199 gives 180 * (8000/180)^1 = 8000 Hz. The ratio is
 					// (8000/180)^(1/199) ≈ 1.019.
-					frequency = LowerBound * Math.Pow(UpperBound / LowerBound, (double)index / (DiscreteToneCount - 1));
+					frequency = LowerBound * Math.Pow(UpperBound / LowerBound, (double)index / Math.Max(1, DiscreteToneCount - 1));
 					break;
 
 				default:

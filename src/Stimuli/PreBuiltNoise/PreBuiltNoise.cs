@@ -19,7 +19,7 @@ namespace Stimuli.PreBuiltNoise
         [SerializeField]
         private BGCClipPlayer clipPlayer;
 
-        private double level = 0.0;
+        private double level = double.NaN;
         private AudioChannel channel = AudioChannel.Both;
 
         private static ContinuousClipPlayer instance;
@@ -129,6 +129,7 @@ namespace Stimuli.PreBuiltNoise
 
 			WebClient webClient = new WebClient();
             webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(callback.Invoke);
+            webClient.DownloadFileCompleted += (s, e) => webClient.Dispose();
             webClient.DownloadFileAsync(new Uri(FILE_ADDRESS), fileName);
 		}
 

@@ -72,6 +72,7 @@ namespace Stimuli.SpatialRelease
             var webClient = new WebClient();
 
             webClient.DownloadFileCompleted += callback.Invoke;
+            webClient.DownloadFileCompleted += (s, e) => webClient.Dispose();
             webClient.DownloadFileAsync(new Uri($"{BASE_ADDRESS}/CRM/{talker}.zip"), outPath);
         }
 
