@@ -19,10 +19,10 @@ namespace Stimuli
 
     /// <summary>
     /// This uses GenFreq0123 and so may also choose Instance, which redraws the channel on every
-    /// read; the default is choice 2.
+    /// read; the default is Trial.
     /// </summary>
     [PropertyChoiceTitle("Random")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, nameof(GenFreq0123))]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, nameof(GenFreq0123))]
     public class RandomLeadingEar : RandomizingStimulusPropertyGroup, ILeadingEar
     {
         private AudioChannel _audioChannel;
@@ -98,7 +98,7 @@ namespace Stimuli
     /// Instance choice is not offered.
     /// </summary>
     [PropertyChoiceTitle("Random")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, nameof(GenFreq123))]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, nameof(GenFreq123))]
     public class ReducedRandomLeadingEar : RandomizingStimulusPropertyGroup, ILeadingEar
     {
         private AudioChannel _audioChannel;

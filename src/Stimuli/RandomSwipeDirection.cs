@@ -5,11 +5,11 @@ using System.Collections.Generic;
 namespace Stimuli
 {
     /// <summary>
-    /// Generation Frequency defaults to choice 3 from GenFreqBlock123; the allowed phases are those
+    /// Generation Frequency defaults to Task from GenFreqBlock123; the allowed phases are those
     /// that the Direction getter handles.
     /// </summary>
     [PropertyChoiceTitle("Random")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 3, nameof(GenFreqBlock123))]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Task, nameof(GenFreqBlock123))]
     [EnumDropdownDisplay(nameof(Orientation), "Orientation", 1, nameof(OrientationChoices))]
     public class RandomSwipeDirection : RandomizingStimulusPropertyGroup, ISwipeTargetDirection
     {

@@ -6,7 +6,7 @@ namespace Stimuli
     /// The bounds, centre, radius and radial factor feed the base roving property that produces
     /// DoubleValue, regenerated at the chosen frequency.
     /// </summary>
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 1, nameof(GenFreq123))]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Interval, nameof(GenFreq123))]
     [DoubleFieldDisplay(nameof(LowerBound),      "Presentation Level Lower Bound",      47, -100, 200, "dB")]
     [DoubleFieldDisplay(nameof(UpperBound),      "Presentation Level Upper Bound",      53, -100, 200, "dB")]
     [DoubleFieldDisplay(nameof(CentralValue),    "Presentation Level Central Value",    50, -100, 200, "dB")]

@@ -11,7 +11,7 @@ namespace Stimuli
     /// Hz.
     /// </summary>
     [PropertyChoiceTitle("Pure Tone (Roving)")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, "GenFreq123")]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
     [DoubleFieldDisplay(nameof(LowerBound), "Frequency Lower Bound", 200.0, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(UpperBound), "Frequency Upper Bound", 400.0, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(CentralValue), "Frequency Central Value", 300.0, 0, 100000, "Hz")]
@@ -57,7 +57,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Pure Tone (Roving)")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, "GenFreq123")]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
     [DoubleFieldDisplay(nameof(LowerBound), "Frequency Lower Bound", 200.0, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(UpperBound), "Frequency Upper Bound", 400.0, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(CentralValue), "Frequency Central Value", 300.0, 0, 100000, "Hz")]
@@ -191,7 +191,7 @@ namespace Stimuli
     /// The listed central value and radius, 500 ± 100 ms, agree with the listed bounds of 400 and
     /// 600 ms.
     /// </summary>
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, "GenFreq23")]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq23")]
     [DoubleFieldDisplay(nameof(LowerBound), "Duration Lower Bound", 400.0, 0, 10000, "ms")]
     [DoubleFieldDisplay(nameof(UpperBound), "Duration Upper Bound", 600.0, 0, 10000, "ms")]
     [DoubleFieldDisplay(nameof(CentralValue), "Duration Central Value", 500.0, 0, 10000, "ms")]
@@ -221,7 +221,7 @@ namespace Stimuli
     /// The listed central value and radius, 1000 ± 150 ms, agree with the listed bounds of 850 and
     /// 1150 ms.
     /// </summary>
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, "GenFreq23")]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq23")]
     [DoubleFieldDisplay(nameof(LowerBound), "Interval Lower Bound", 850.0, 0, 10000, "ms")]
     [DoubleFieldDisplay(nameof(UpperBound), "Interval Upper Bound", 1150.0, 0, 10000, "ms")]
     [DoubleFieldDisplay(nameof(CentralValue), "Interval Central Value", 1000.0, 0, 10000, "ms")]
@@ -313,7 +313,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Randomized Lateralization", "Random")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, "GenFreq123")]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
     [BoolDisplay(nameof(MonauralOnly), "Monaural Only", true)]
     public class RandomizedLateralization : RandomizingStimulusPropertyGroup, IPresentationOptions
     {

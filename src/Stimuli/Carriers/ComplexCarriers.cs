@@ -143,7 +143,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Harmonic Complex (Roving)")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, "GenFreq123")]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
     [DoubleFieldDisplay(nameof(LowerBound), "Fundamental Lower Bound", 150.0, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(UpperBound), "Fundamental Upper Bound", 250.0, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(CentralValue), "Fundamental Central Value", 200.0, 0, 100000, "Hz")]
@@ -184,7 +184,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Harmonic Complex (Roving)")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 2, "GenFreq123")]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
     [DoubleFieldDisplay(nameof(LowerBound), "Fundamental Lower Bound", 150.0, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(UpperBound), "Fundamental Upper Bound", 250.0, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(CentralValue), "Fundamental Central Value", 200.0, 0, 100000, "Hz")]

@@ -194,7 +194,7 @@ namespace Stimuli.Dial {
 
     }
 
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, "GenFreq23")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq23")]
     [IntFieldDisplay("LowerBound", "Initial Step Lower Bound", 0, 0, 10000, "")]
     [IntFieldDisplay("UpperBound", "Initial Step Upper Bound", 10, 0, 10000, "")]
     [IntFieldDisplay("CentralValue", "Initial Step Central Value", 5, 1, 10000, "")]

@@ -1,6 +1,6 @@
 namespace Stimuli.DigitSequence
 {
-    [EnumDropdownDisplayAttribute("GenerationFrequency", "Generation Frequency", 2, "GenFreq023")]
+    [EnumDropdownDisplayAttribute("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq023")]
     [DoubleFieldDisplay("LowerBound", "Duration Lower Bound", 300,0,10000, "ms")]
     [DoubleFieldDisplay("UpperBound", "Duration Upper Bound", 700,0,10000, "ms")]
     [DoubleFieldDisplay("CentralValue", "Duration Central Value", 500,0,10000, "ms")]

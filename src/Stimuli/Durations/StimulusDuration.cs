@@ -35,7 +35,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Roving")]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, "GenFreq123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
     [DoubleFieldDisplay("LowerBound", "Duration Lower Bound", 400.0, 0, 10000, "ms")]
     [DoubleFieldDisplay("UpperBound", "Duration Upper Bound", 600.0, 0, 10000, "ms")]
     [DoubleFieldDisplay("CentralValue", "Duration Central Value", 500.0, 0, 10000, "ms")]

@@ -26,7 +26,7 @@ namespace Stimuli.FM {
 		double IFrequencyModulationRange.GetFrequencyModulationRange(bool target) => GetValue(target);
 	}
 
-	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq123")]
+	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq123")]
 	[InputFields.DoubleFieldDisplay("LowerBound", "Modulation Range Lower Bound", 10, 0, 100000, "Hz")]
 	[InputFields.DoubleFieldDisplay("UpperBound", "Modulation Range Upper Bound", 40, 0, 100000, "Hz")]
 	[InputFields.DoubleFieldDisplay("CentralValue", "Modulation Range Central Value", 20, 0, 100000, "Hz")]

@@ -25,7 +25,7 @@ namespace Stimuli.FM {
 		double IFrequencyModulationRate.GetFrequencyModulationRate(bool target) => GetValue(target);
 	}
 
-	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq123")]
+	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq123")]
 	[InputFields.DoubleFieldDisplay("LowerBound", "Modulation Rate Lower Bound", 1, 0, 100000, "Hz")]
 	[InputFields.DoubleFieldDisplay("UpperBound", "Modulation Rate Upper Bound", 4, 0, 100000, "Hz")]
 	[InputFields.DoubleFieldDisplay("CentralValue", "Modulation Rate Central Value", 2, 0, 100000, "Hz")]

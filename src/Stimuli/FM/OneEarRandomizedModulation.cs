@@ -6,7 +6,7 @@ namespace Stimuli.FM
 {
     [PropertyChoiceTitle("Randomized Lateralization", "")]
     [EnumDropdownDisplayAttribute("Contralateral", "Contralateral Presentation", 0, "GetModulationContraLatChoices")]
-    [EnumDropdownDisplayAttribute("GenerationFrequency", "Generation Frequency", 2, "GenFreq123")]
+    [EnumDropdownDisplayAttribute("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
     public class OneEarRandomizedModulation : RandomizingStimulusPropertyGroup, IModulationPresentation
     {
         private AudioChannel _audioChannel;

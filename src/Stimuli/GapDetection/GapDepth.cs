@@ -57,7 +57,7 @@ namespace Stimuli.GapDetection {
 	}
 
 	[PropertyChoiceTitle("Roving (Linear)"), PropertyChoiceInfo("A value between 0 and 1 specifying the amplitude change during the gap region. A depth of 1 is maximum (total elimination of the signal within the gap region).")]
-	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, "GenFreq123")]
+	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
 	[InputFields.DoubleFieldDisplay("LowerBound", "Gap Depth Lower Bound", 0.125, 0, 1)]
 	[InputFields.DoubleFieldDisplay("UpperBound", "Gap Depth Upper Bound", 0.875, 0, 1)]
 	[InputFields.DoubleFieldDisplay("CentralValue", "Gap Depth Central Value", 0.5, 0, 1)]
@@ -72,7 +72,7 @@ namespace Stimuli.GapDetection {
 	}
 
 	[PropertyChoiceTitle("Roving (Exponential)"), PropertyChoiceInfo("A value between 0 and 140 specifying the level drop during the gap region. A depth of 20dB means the amplitude in the gap region is reduced by a factor of 10.")]
-	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, "GenFreq123")]
+	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
 	[InputFields.DoubleFieldDisplay("LowerBound", "Gap Depth Lower Bound", 10, 0, 140, "dB")]
 	[InputFields.DoubleFieldDisplay("UpperBound", "Gap Depth Upper Bound", 30, 0, 140, "dB")]
 	[InputFields.DoubleFieldDisplay("CentralValue", "Gap Depth Central Value", 20, 0, 140, "dB")]

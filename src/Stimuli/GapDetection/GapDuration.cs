@@ -36,7 +36,7 @@ namespace Stimuli.GapDetection {
 		double IGapDuration.GetMaxDuration() => 0.001 * Math.Max(GetValue(true), GetValue(false));
 	}
 
-	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, "GenFreq123")]
+	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
 	[InputFields.DoubleFieldDisplay("LowerBound", "Gap Duration Lower Bound", 2, 0, 10000, "ms")]
 	[InputFields.DoubleFieldDisplay("UpperBound", "Gap Duration Upper Bound", 6, 0, 10000, "ms")]
 	[InputFields.DoubleFieldDisplay("CentralValue", "Gap Duration Central Value", 4, 0, 10000, "ms")]

@@ -10,7 +10,7 @@ namespace Stimuli.GapDetection {
 		/// </summary>
 		double IGapPosition.GetOffset(bool target) => 0.001 * GetValue(target);
 	}
-	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, "GenFreq123")]
+	[InputFields.EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
 	[InputFields.DoubleFieldDisplay("LowerBound", "Gap Offset Lower Bound", -100, -10000, 10000, "ms")]
 	[InputFields.DoubleFieldDisplay("UpperBound", "Gap Offset Upper Bound", 100, -10000, 10000, "ms")]
 	[InputFields.DoubleFieldDisplay("CentralValue", "Gap Offset Central Value", 0, -10000, 10000, "ms")]

@@ -5,7 +5,7 @@ namespace Stimuli.Glide {
     /// Values are roved between the bounds around the central value, regenerated at the phase set
     /// by Generation Frequency.
     /// </summary>
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq0123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq0123")]
     [DoubleFieldDisplay("LowerBound", "Frequency Change Lower Bound", 10.0, 0.0, 100000.0, "Hz")]
     [DoubleFieldDisplay("UpperBound", "Frequency Change Upper Bound", 40.0, 0.0, 100000.0, "Hz")]
     [DoubleFieldDisplay("CentralValue", "Frequency Change Central Value", 20.0, 0.0, 100000.0, "Hz")]

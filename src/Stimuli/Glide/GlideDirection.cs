@@ -22,7 +22,7 @@ namespace Stimuli.Glide {
         }
     }
 
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq0123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq0123")]
     public class RandomGlideDirection : RandomizingStimulusPropertyGroup, IGlideDirection {
 
         [DisplayInputField("GenerationFrequency")]

@@ -8,7 +8,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Roving")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 1, nameof(GenFreq123))]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Interval, nameof(GenFreq123))]
     [DoubleFieldDisplay(nameof(LowerBound), "Louder Ear Level Lower Bound", 57, -100, 200, "dB")]
     [DoubleFieldDisplay(nameof(UpperBound), "Louder Ear Level Upper Bound", 63, -100, 200, "dB")]
     [DoubleFieldDisplay(nameof(CentralValue), "Louder Ear Level Central Value", 60, -100, 200, "dB")]
@@ -59,7 +59,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Roving")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 1, nameof(GenFreq123))]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Interval, nameof(GenFreq123))]
     [DoubleFieldDisplay(nameof(LowerBound), "Softer Ear Level Lower Bound", 47, -100, 200, "dB")]
     [DoubleFieldDisplay(nameof(UpperBound), "Softer Ear Level Upper Bound", 53, -100, 200, "dB")]
     [DoubleFieldDisplay(nameof(CentralValue), "Softer Ear Level Central Value", 50, -100, 200, "dB")]

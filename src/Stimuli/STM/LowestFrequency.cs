@@ -15,7 +15,7 @@ namespace Stimuli.STM {
     /// The default central value of 200 lies at the lower bound of 200-300, so roving is one-sided
     /// unless the fields are changed.
     /// </summary>
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq123")]
     [DoubleFieldDisplay("LowerBound", "Lowest Frequency Lower Bound", 200.0, 1.0, 100000.0, "Hz")]
     [DoubleFieldDisplay("UpperBound", "Lowest Frequency Upper Bound", 300.0, 1.0, 100000.0, "Hz")]
     [DoubleFieldDisplay("CentralValue", "Lowest Frequency Central Value", 200.0, 1.0, 100000.0, "Hz")]

@@ -7,7 +7,7 @@ namespace Stimuli.STM {
     }
 
     [PropertyChoiceTitle("Roving")]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq123")]
     [DoubleFieldDisplay("LowerBound", "Modulation Depth Lower Bound", 0.5, 0.0, 1.0, "")]
     [DoubleFieldDisplay("UpperBound", "Modulation Depth Upper Bound", 1.0, 0.0, 1.0, "")]
     [DoubleFieldDisplay("CentralValue", "Modulation Depth Central Value", 0.75, 0.0, 1.0, "")]
@@ -41,7 +41,7 @@ namespace Stimuli.STM {
     }
 
     [PropertyChoiceTitle("Roving")]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq123")]
     [DoubleFieldDisplay("LowerBound", "Temporal Modulation Rate Lower Bound", 2.0, 0.0, 1000.0, "Hz")]
     [DoubleFieldDisplay("UpperBound", "Temporal Modulation Rate Upper Bound", 8.0, 0.0, 1000.0, "Hz")]
     [DoubleFieldDisplay("CentralValue", "Temporal Modulation Rate Central Value", 4.0, 0.0, 1000.0, "Hz")]
@@ -72,7 +72,7 @@ namespace Stimuli.STM {
     }
 
     [PropertyChoiceTitle("Roving")]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq123")]
     [DoubleFieldDisplay("LowerBound", "Spectral Modulation Rate Lower Bound", 1.0, 0.0, 100.0, "cyc/oct")]
     [DoubleFieldDisplay("UpperBound", "Spectral Modulation Rate Upper Bound", 4.0, 0.0, 100.0, "cyc/oct")]
     [DoubleFieldDisplay("CentralValue", "Spectral Modulation Rate Central Value", 2.0, 0.0, 100.0, "cyc/oct")]

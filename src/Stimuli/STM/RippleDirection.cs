@@ -22,7 +22,7 @@ namespace Stimuli.STM {
     }
 
     [PropertyChoiceTitle("Random")]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq0123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq0123")]
     public class RandomRippleDirection : RandomizingStimulusPropertyGroup, IRippleDirection {
 
         [DisplayInputField("GenerationFrequency")]

@@ -35,7 +35,7 @@ namespace Stimuli.Synthesized
 
 
     [PropertyChoiceTitle("Roving (Exponential)")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 1, nameof(GenFreq123))]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Interval, nameof(GenFreq123))]
     [DoubleFieldDisplay(nameof(LowerBound),      "Bandwidth Lower Bound",     0.5, 0, 100000, "octaves")]
     [DoubleFieldDisplay(nameof(UpperBound),      "Bandwidth Upper Bound",     4.0, 0, 100000, "octaves")]
     [DoubleFieldDisplay(nameof(CentralValue),    "Bandwidth Central Value",   1.0, 0, 100000, "octaves")]
@@ -54,7 +54,7 @@ namespace Stimuli.Synthesized
 
 
     [PropertyChoiceTitle("Roving (Linear)")]
-    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", 1, nameof(GenFreq123))]
+    [EnumDropdownDisplay(nameof(GenerationFrequency), "Generation Frequency", (int)GenerationPhase.Interval, nameof(GenFreq123))]
     [DoubleFieldDisplay(nameof(LowerBound),      "Bandwidth Lower Bound",    100, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(UpperBound),      "Bandwidth Upper Bound",    400, 0, 100000, "Hz")]
     [DoubleFieldDisplay(nameof(CentralValue),    "Bandwidth Central Value",  200, 0, 100000, "Hz")]
