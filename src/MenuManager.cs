@@ -422,8 +422,8 @@ public class MenuManager : MonoBehaviour
     /// </summary>
     private async void HandleUploads()
     {
-        IProgress<string> _uploadStage = new Progress<string>(ReportUserName);
-        IProgress<int> _remainingFiles = new Progress<int>(ReportRemainingFiles);
+        IProgress<string> userNameProgress = new Progress<string>(ReportUserName);
+        IProgress<int> remainingFilesProgress = new Progress<int>(ReportRemainingFiles);
 
         // Set before the upload starts because ReportUserName reads it on every progress report to
         // build the title, for example "Uploading" plus a user name gives "Uploading alice".
@@ -431,7 +431,7 @@ public class MenuManager : MonoBehaviour
         // Progress<T> posts each report to the synchronization context captured at construction,
         // so the status text is written on Unity's main thread even if MigrateFiles reports from
         // elsewhere.
-        await LogFilesTos3.MigrateFiles(PlayerData.GetMigrationData("PushLogs", "Organization", "Study"), _uploadStage, _remainingFiles, ApplicationData.Name);
+        await LogFilesTos3.MigrateFiles(PlayerData.GetMigrationData("PushLogs", "Organization", "Study"), userNameProgress, remainingFilesProgress, ApplicationData.Name);
         // Reached only after MigrateFiles completes; if it throws, this async void method ends
         // before this line and the status panel stays visible.
         statusPanel.gameObject.SetActive(false);

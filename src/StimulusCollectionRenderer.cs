@@ -161,7 +161,7 @@ public partial class StimulusCollectionRenderer
 
         // Settings are copied into the static fields once per rebuild, before workers start, so
         // every stimulus in the batch uses the same safety limit and clipping response.
-        cachedSafetyLimit = SettingsMenu.SatefyLimit;
+        cachedSafetyLimit = SettingsMenu.SafetyLimit;
         cachedClippingResponse = (ClippingResponse)SettingsMenu.GetSettingInt("ClippingResponse");
 
         if (BuildParallel)
@@ -707,7 +707,7 @@ public partial class StimulusCollectionRenderer
     {
         // samples holds stride-interleaved frames, so the frame count is the length divided by the
         // stride.
-        int sampleStride = samples.Length / stride;
+        int frameCount = samples.Length / stride;
 
         int x1;
         int x2 = 0;
@@ -715,7 +715,7 @@ public partial class StimulusCollectionRenderer
 
         y2 = (tex.height / 2) + (int)Math.Floor(amplitudeFactor * samples[sampleOffset]);
 
-        for (int samp = 1; samp < sampleStride; samp++)
+        for (int samp = 1; samp < frameCount; samp++)
         {
             x1 = x2;
             // The x position is time as a fraction of the duration: frame 22050 of a one-second

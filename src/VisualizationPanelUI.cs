@@ -469,21 +469,21 @@ public class VisualizationPanelUI : ModePanel {
             return;
         }
 
-        string[] arr = assessment.GetControlledParameterLines().Prepend($"Trial: {trialNum}").ToArray();
+        string[] lines = assessment.GetControlledParameterLines().Prepend($"Trial: {trialNum}").ToArray();
 
         // Up to four lines (trial number plus three parameters) fit in one column; longer lists
         // are split across both.
-        if (arr.Length < 5)
+        if (lines.Length < 5)
         {
-            parameterText1.text = string.Join("\n", arr);
+            parameterText1.text = string.Join("\n", lines);
             parameterText2.text = "";
             return;
         }
 
         // Rounds up so the first column gets the extra line, e.g. 7 lines split 4 and 3.
-        int split = (arr.Length + 1) / 2;
-        parameterText1.text = string.Join("\n", arr.Take(split));
-        parameterText2.text = string.Join("\n", arr.Skip(split));
+        int split = (lines.Length + 1) / 2;
+        parameterText1.text = string.Join("\n", lines.Take(split));
+        parameterText2.text = string.Join("\n", lines.Skip(split));
     }
 
     #endregion

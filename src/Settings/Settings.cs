@@ -25,7 +25,7 @@ public static class SettingsMenu
     };
 
     /// <summary>Whether presentation levels are held below the calibrated safety limit.</summary>
-    public static bool SatefyLimit
+    public static bool SafetyLimit
     {
         get => GetSettingInt("SafetyLimit") != 0;
         set => SetSettingInt("SafetyLimit", value ? 1 : 0);

@@ -1,7 +1,7 @@
 namespace Stimuli
 {
     [PropertyGroupTitle("Stimulus Duration", "")]
-    public interface ISimulusDuration : IPropertyGroup
+    public interface IStimulusDuration : IPropertyGroup
     {
         /// <summary>
         /// Duration of the target or standard interval, in seconds.
@@ -26,12 +26,12 @@ namespace Stimuli
     [PropertyChoiceTitle("Fixed")]
     [DoubleFieldDisplay("Value", "Duration", 500.0, 0, 10000, "ms")]
     [DoubleFieldDisplay("StandardValue", "Standard Duration", 500.0, 0, 10000, "ms")]
-    public class FixedStimulusDuration : SimpleDoubleValueStore, ISimulusDuration
+    public class FixedStimulusDuration : SimpleDoubleValueStore, IStimulusDuration
     {
         /// <summary>
         /// Entered in milliseconds, returned in seconds.
         /// </summary>
-        double ISimulusDuration.GetStimulusDuration(bool target) => 0.001 * GetValue(target);
+        double IStimulusDuration.GetStimulusDuration(bool target) => 0.001 * GetValue(target);
     }
 
     [PropertyChoiceTitle("Roving")]
@@ -41,12 +41,12 @@ namespace Stimuli
     [DoubleFieldDisplay("CentralValue", "Duration Central Value", 500.0, 0, 10000, "ms")]
     [DoubleFieldDisplay("RovingRadius", "Duration Roving Radius", 100.0, 0, 10000, "ms")]
     [DoubleFieldDisplay("RovingRadialFactor", "Duration Roving Radial Factor", 2.0, 1, 100000, "")]
-    public class RovingStimulusDuration : RandomizingDoubleProperty, ISimulusDuration
+    public class RovingStimulusDuration : RandomizingDoubleProperty, IStimulusDuration
     {
         /// <summary>
         /// Target and standard share the roved duration.
         /// </summary>
-        double ISimulusDuration.GetStimulusDuration(bool target) => 0.001 * DoubleValue;
+        double IStimulusDuration.GetStimulusDuration(bool target) => 0.001 * DoubleValue;
     }
 
     [PropertyChoiceTitle("Controlled", "", ChoiceRenderingModifier.Controlled)]
@@ -58,11 +58,11 @@ namespace Stimuli
     [DoubleFieldDisplay("BaseMajorFactor", "Base Major Factor", 2.0, 1, 100000, "")]
     [DoubleFieldDisplay("StepsToMajorFactor", "Steps To Major Factor", 10.0, 1, 100000, "")]
     [DoubleFieldDisplay("BaseStepSize", "Base Step Size", 20.0, 0, 10000, "ms")]
-    public class ControlledStimulusDuration : ControlledDoubleProperty, ISimulusDuration
+    public class ControlledStimulusDuration : ControlledDoubleProperty, IStimulusDuration
     {
         /// <summary>
         /// The target follows the controlled step and the standard uses StandardValue.
         /// </summary>
-        double ISimulusDuration.GetStimulusDuration(bool target) => 0.001 * GetValue(target);
+        double IStimulusDuration.GetStimulusDuration(bool target) => 0.001 * GetValue(target);
     }
 }

@@ -33,17 +33,17 @@ namespace Stimuli.FM {
 				modulationRangeTar = 0;
 			}
 
-			double[] amplitscalings = new double[2];
+			double[] amplitudeScalings = new double[2];
 			double[] frequencyAdjustments = new double[2];
 			double[] angularFrequencyScalings = new double[2];
 
 			for (int i = 0; i < 2; i++) {
-				amplitscalings[i] = 1;
+				amplitudeScalings[i] = 1;
 				frequencyAdjustments[i] = 0;
 				angularFrequencyScalings[i] = 0;
 				switch (presentation[i]) {
 					case FMBehavior.Silence:
-						amplitscalings[i] = 0;
+						amplitudeScalings[i] = 0;
 						break;
 					case FMBehavior.Reference:
 						// A phase term of (range/rate)(1 - cos(2π·rate·t)) gives a frequency swing
@@ -83,7 +83,7 @@ namespace Stimuli.FM {
 					// j counts interleaved values, so the frame time is j / (2·rate).
 					double t = (double)(j) / (Stimulus.SamplingRate * 2);
 					for (int i = 0; i < 2; i++) {
-						samples[j + i] += (float)(amplitscalings[i] * oscillator.amplitude.RealRotation(
+						samples[j + i] += (float)(amplitudeScalings[i] * oscillator.amplitude.RealRotation(
 							carrierAngularFrequency * t + frequencyAdjustments[i] * (1 - Math.Cos(angularFrequencyScalings[i] * t))
 						));
 					}

@@ -7,7 +7,7 @@ namespace Stimuli.FM
         [AppendSelection(typeof(FixedStimulusDuration),
                          typeof(RovingStimulusDuration),
                          typeof(ControlledStimulusDuration))]
-        public ISimulusDuration StimulusDuration { get; set; }
+        public IStimulusDuration StimulusDuration { get; set; }
 
         [AppendSelection(typeof(OneEarFixedModulation),
                          typeof(OneEarRandomizedModulation),

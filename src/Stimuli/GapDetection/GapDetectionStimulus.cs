@@ -8,7 +8,7 @@ namespace Stimuli.GapDetection {
 	[PropertyChoiceTitle("Gap In Noise Detection", "GapInNoise")]
 	public class GapDetectionStimulus : StimulusBase {
 		[AppendSelection(typeof(FixedStimulusDuration), typeof(RovingStimulusDuration), typeof(ControlledStimulusDuration))]
-		public ISimulusDuration StimulusDuration { get; set; }
+		public IStimulusDuration StimulusDuration { get; set; }
 
 
 		/// <summary>

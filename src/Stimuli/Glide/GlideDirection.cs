@@ -30,20 +30,20 @@ namespace Stimuli.Glide {
 
         GlideDirection IGlideDirection.GetGlideDirection(bool target) {
             // Target and standard always get the same direction here.
-            return RippleDirection;
+            return Direction;
         }
 
-        private GlideDirection _rippleDirection;
+        private GlideDirection _direction;
         /// <summary>
         /// MAX is a sentinel default for threads that have not drawn an Interval value yet.
         /// </summary>
-        private System.Threading.ThreadLocal<GlideDirection> _threadLocalRippleDirection = new System.Threading.ThreadLocal<GlideDirection>(() => GlideDirection.MAX);
+        private System.Threading.ThreadLocal<GlideDirection> _threadLocalDirection = new System.Threading.ThreadLocal<GlideDirection>(() => GlideDirection.MAX);
 
         /// <summary>
         /// Storage depends on GenerationFrequency: Instance draws fresh on every read, Interval
         /// stores per thread, and Trial and Task share one field.
         /// </summary>
-        private GlideDirection RippleDirection {
+        private GlideDirection Direction {
             get {
                 switch (GenerationFrequency) {
                     default:
@@ -52,27 +52,27 @@ namespace Stimuli.Glide {
                     case GenerationPhase.Instance:
                         return GetRandomValue();
                     case GenerationPhase.Interval:
-                        return _threadLocalRippleDirection.Value;
+                        return _threadLocalDirection.Value;
                     case GenerationPhase.Trial:
                     case GenerationPhase.Task:
-                        return _rippleDirection;
+                        return _direction;
                 }
             }
             set {
                 switch (GenerationFrequency) {
                     default:
                         Debug.LogError(string.Format("Unexpected GenerationPhase: {0}", GenerationFrequency));
-                        _rippleDirection = value;
+                        _direction = value;
                         break;
                     case GenerationPhase.Instance:
                         // no-op
                         break;
                     case GenerationPhase.Interval:
-                        _threadLocalRippleDirection.Value = value;
+                        _threadLocalDirection.Value = value;
                         break;
                     case GenerationPhase.Trial:
                     case GenerationPhase.Task:
-                        _rippleDirection = value;
+                        _direction = value;
                         break;
                 }
             }
@@ -92,14 +92,14 @@ namespace Stimuli.Glide {
                     break;
                 // A Task phase always redraws, whatever GenerationFrequency is.
                 case GenerationPhase.Task:
-                    RippleDirection = GetRandomValue();
+                    Direction = GetRandomValue();
                     break;
                 case GenerationPhase.Interval:
                 case GenerationPhase.Trial:
                     // Interval and Trial phases redraw only when they match the configured
                     // frequency.
                     if (phase == GenerationFrequency) {
-                        RippleDirection = GetRandomValue();
+                        Direction = GetRandomValue();
                     }
                     break;
             }

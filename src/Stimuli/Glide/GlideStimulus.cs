@@ -12,7 +12,7 @@ namespace Stimuli.Glide {
             typeof(RovingStimulusDuration),
             typeof(ControlledStimulusDuration)
             )]
-        public ISimulusDuration StimulusDuration { get; set; }
+        public IStimulusDuration StimulusDuration { get; set; }
 
         /// <summary>
         /// Fixed directions can differ between target and standard; random directions are shared by

@@ -18,7 +18,7 @@ namespace Stimuli.STM {
             typeof(RovingStimulusDuration),
             typeof(ControlledStimulusDuration)
             )]
-        public ISimulusDuration StimulusDuration { get; set; }
+        public IStimulusDuration StimulusDuration { get; set; }
 
         [AppendSelection(typeof(FixedModulation),
             typeof(RovingModulation),
