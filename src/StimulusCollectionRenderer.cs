@@ -431,11 +431,9 @@ public partial class StimulusCollectionRenderer
             case AudioChannel.Both:
                 // For both channels, the spectrum whose upper bound is higher is shifted down by
                 // the difference, so both curves share one 0 reference and the same scale.
-                var (leftSpectrumTemp, leftUb) = PowerSpectralDensity.Decompose(stimuli[index], 12);
-                leftSpectrum = leftSpectrumTemp;
+                (leftSpectrum, double leftUb) = PowerSpectralDensity.Decompose(stimuli[index], 12);
 
-                var (rightSpectrumTemp, rightUb) = PowerSpectralDensity.Decompose(stimuli[index], 12, 1);
-                rightSpectrum = rightSpectrumTemp;
+                (rightSpectrum, double rightUb) = PowerSpectralDensity.Decompose(stimuli[index], 12, 1);
 
                 if (leftUb > rightUb)
                 {
@@ -474,21 +472,21 @@ public partial class StimulusCollectionRenderer
 
         // Maps minValue to pixel 0 and 0 to pixel 800; with minValue -80, a value of -20 lands at
         // floor(800*60/80) = 600.
-        var ConvertAmplitudeToPixel = new Func<double, int>(value => (int)Math.Floor(800 * ((value - minValue) / (-minValue))));
+        Func<double, int> ConvertAmplitudeToPixel = value => (int)Math.Floor(800 * ((value - minValue) / (-minValue)));
         Func<double, int> ConvertFrequencyToPixel;
 
         if (linear)
         {
-            ConvertFrequencyToPixel = new Func<double, int>(value => (int)Math.Floor(800 * ((value - freqLB) / (freqUB - freqLB))));
+            ConvertFrequencyToPixel = value => (int)Math.Floor(800 * ((value - freqLB) / (freqUB - freqLB)));
         }
         else
         {
-            ConvertFrequencyToPixel = new Func<double, int>(value => (int)Math.Floor(800 * (Math.Log(value / freqLB) / Math.Log(freqUB / freqLB))));
+            ConvertFrequencyToPixel = value => (int)Math.Floor(800 * (Math.Log(value / freqLB) / Math.Log(freqUB / freqLB)));
         }
 
         // The bin count is doubled here because the spectrum holds only the positive half of a
         // transform twice as long.
-        Func<int, double> GetFrequencyOfSample = new Func<int, double>((sample) => FrequencyDomain.GetComplexSampleFrequency(2 * freqSampleCount, sample));
+        Func<int, double> GetFrequencyOfSample = sample => FrequencyDomain.GetComplexSampleFrequency(2 * freqSampleCount, sample);
 
         //Background
         for (int x = 0; x < 800; x++)
@@ -604,14 +602,12 @@ public partial class StimulusCollectionRenderer
 
         retVal.Apply();
 
-        var p = new SimplePlotData()
+        return new SimplePlotData()
         {
             plot = retVal,
             xBounds = new Vector2((float)freqLB, (float)freqUB),
             yBounds = new Vector2((float)minValue, 0)
         };
-
-        return p;
     }
 
     private PlotData GetLinePlot(int index, AudioChannel channel)

@@ -35,7 +35,6 @@ namespace Stimuli.DichoticSentences
             {
                 await Task.Delay(100);
             }
-            return;
         }
 
         public static void Initialize()

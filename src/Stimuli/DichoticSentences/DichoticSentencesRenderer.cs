@@ -65,8 +65,7 @@ namespace Stimuli.DichoticSentences
                 DichoticSentencesLibrary.GetSentenceTrack(test.trackAIndex),target);
             var b = Stimulus.TrackBProperties.ApplyTransforms(
                 DichoticSentencesLibrary.GetSentenceTrack(test.trackBIndex),target);
-            var stim = new StreamAdder(a, b);
-            return stim;
+            return new StreamAdder(a, b);
         }
     }
 }

@@ -35,7 +35,6 @@ namespace Stimuli.DigitSequence
             {
                 await Task.Delay(100);
             }
-            return;
         }
 
         public static void Initialize()
@@ -102,8 +101,8 @@ namespace Stimuli.DigitSequence
 
         public static bool GetDigitsAvailable()
         {
-            return File.Exists(Path.Combine(moduleDir, string.Format("Digit_01.wav"))) 
-                   && File.Exists(Path.Combine(moduleDir, string.Format("Digit_02.wav"))); ;
+            return File.Exists(Path.Combine(moduleDir, "Digit_01.wav"))
+                   && File.Exists(Path.Combine(moduleDir, "Digit_02.wav"));
         }
 
         private static IBGCStream GetPreparedData(int digit)

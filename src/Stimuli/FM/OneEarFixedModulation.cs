@@ -34,8 +34,7 @@ namespace Stimuli.FM
         FMBehavior[] IModulationPresentation.GetBehavior()
         {
             var behaviors = new FMBehavior[2];
-            AudioChannel target = TargetChannel;
-            int targetIndex = (int)target;
+            int targetIndex = (int)TargetChannel;
             int otherIndex = 1 - targetIndex;
             behaviors[targetIndex] = FMBehavior.Modulated;
             behaviors[otherIndex] = OtherEar == FMOtherEar.Silence

@@ -93,8 +93,7 @@ namespace Stimuli.FM
         FMBehavior[] IModulationPresentation.GetBehavior()
         {
             var behaviors = new FMBehavior[2];
-            AudioChannel target = AudioChannel;
-            int targetIndex = (int)target;
+            int targetIndex = (int)AudioChannel;
             int otherIndex = 1 - targetIndex;
             behaviors[targetIndex] = FMBehavior.Modulated;
             behaviors[otherIndex] = OtherEar == FMOtherEar.Silence

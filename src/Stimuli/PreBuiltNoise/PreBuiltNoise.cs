@@ -128,7 +128,7 @@ namespace Stimuli.PreBuiltNoise
 			}
 
 			WebClient webClient = new WebClient();
-            webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(callback.Invoke);
+            webClient.DownloadFileCompleted += callback.Invoke;
             webClient.DownloadFileCompleted += (s, e) => webClient.Dispose();
             webClient.DownloadFileAsync(new Uri(FILE_ADDRESS), fileName);
 		}
@@ -153,8 +153,7 @@ namespace Stimuli.PreBuiltNoise
 					return;
 				}
 
-				int ignore;
-				WaveEncoding.LoadFile(fileName, out ignore, out rawNoiseSamples);
+				WaveEncoding.LoadFile(fileName, out _, out rawNoiseSamples);
 
 				rawNoiseSamples.NormalizeRMSMono();
 			}
