@@ -68,10 +68,10 @@ public static class Program
         }
 
         // The continuous noise plays on a clip player of its own, beside the stimuli's.
-        var noise = new GameObject("continuousClipPlayer");
-        noise.transform.SetParent(root.transform, false);
+        var continuousClipPlayer = new GameObject("continuousClipPlayer");
+        continuousClipPlayer.transform.SetParent(root.transform, false);
         typeof(ContinuousClipPlayer).GetField("clipPlayer", BindingFlags.Instance | BindingFlags.NonPublic)
-            .SetValue(noise.AddComponent<ContinuousClipPlayer>(), noise.AddComponent<BGCClipPlayer>());
+            .SetValue(continuousClipPlayer.AddComponent<ContinuousClipPlayer>(), continuousClipPlayer.AddComponent<BGCClipPlayer>());
 
         DigitSequenceLibrary.Initialize();
         DichoticSentencesLibrary.Initialize();

@@ -232,7 +232,7 @@ namespace UnityEngine
             {
                 SynchronizationContext.SetSynchronizationContext(context);
             }
-            context.thread = Environment.CurrentManagedThreadId;
+            context.threadId = Environment.CurrentManagedThreadId;
         }
 
         private static void Pace()
@@ -393,13 +393,13 @@ namespace UnityEngine
             private readonly ConcurrentQueue<(SendOrPostCallback call, object state)> queue =
                 new ConcurrentQueue<(SendOrPostCallback, object)>();
 
-            internal int thread;
+            internal int threadId;
 
             public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
 
             public override void Send(SendOrPostCallback d, object state)
             {
-                if (Environment.CurrentManagedThreadId == thread)
+                if (Environment.CurrentManagedThreadId == threadId)
                 {
                     d(state);
                     return;

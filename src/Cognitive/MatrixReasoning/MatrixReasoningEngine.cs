@@ -18,14 +18,14 @@ namespace Cognitive.MatrixReasoning
         private readonly struct Item
         {
             public readonly string name;
-            public readonly int options;
-            public readonly int correct;
+            public readonly int optionCount;
+            public readonly int correctOption;
 
-            public Item(string name, int options, int correct)
+            public Item(string name, int optionCount, int correctOption)
             {
                 this.name = name;
-                this.options = options;
-                this.correct = correct;
+                this.optionCount = optionCount;
+                this.correctOption = correctOption;
             }
         }
 
@@ -103,7 +103,7 @@ namespace Cognitive.MatrixReasoning
             itemText.text = inTutorial ? "Pick the piece that completes the pattern" : $"Item {itemIndex + 1} of {items.Count}";
             matrixImage.color = Color.white;
             ClearContainer(optionGrid);
-            for (int option = 1; option <= item.options; option++)
+            for (int option = 1; option <= item.optionCount; option++)
             {
                 int chosen = option;
                 SetColor(AddButton(optionGrid, $"Option{option}", () => Answer(item, chosen)), Color.white);
@@ -118,19 +118,19 @@ namespace Cognitive.MatrixReasoning
         private void Answer(Item item, int option)
         {
             ClearContainer(optionGrid);
-            bool correct = option == item.correct;
+            bool correct = option == item.correctOption;
             WriteLog(inTutorial ? "TutorialItem" : "Item", new JsonObject
             {
                 ["Item"] = item.name,
                 ["Response"] = option,
-                ["CorrectOption"] = item.correct,
+                ["CorrectOption"] = item.correctOption,
                 ["Correct"] = correct,
                 ["ResponseTime"] = Time.time - itemStartTime
             });
 
             if (inTutorial)
             {
-                itemText.text = correct ? "Correct!" : $"Not quite: the answer was option {item.correct}";
+                itemText.text = correct ? "Correct!" : $"Not quite: the answer was option {item.correctOption}";
                 continueButton.gameObject.SetActive(true);
                 return;
             }

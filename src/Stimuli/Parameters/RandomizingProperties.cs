@@ -21,9 +21,8 @@ namespace Stimuli
     }
 
     /// <summary>
-    /// A value redrawn at its GenerationFrequency, stored as the first commit's randomizing groups
-    /// store theirs: Instance draws on every read, Interval keeps one value per thread, Trial and
-    /// Task share one. A Task phase always draws.
+    /// A value redrawn at its GenerationFrequency: Instance draws on every read, Interval keeps one
+    /// value per thread, Trial and Task share one. A Task phase always draws.
     /// </summary>
     public abstract class RandomizingValueProperty<T> : RandomizingStimulusPropertyGroup
     {
