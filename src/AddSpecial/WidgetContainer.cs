@@ -1,5 +1,5 @@
-using RALNOFEN.Audio.Visualization;
-using RALNOFEN.Scripting;
+using BGC.Audio.Visualization;
+using BGC.Scripting;
 using System;
 using System.Collections;
 using System.Collections.Generic;
